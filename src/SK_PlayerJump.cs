@@ -1,0 +1,7 @@
+using UnityEngine;
+/// <summary>
+/// No members; carries no behaviour.
+/// </summary>
+public class SK_PlayerJump
+{
+}

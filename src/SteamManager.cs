@@ -1,0 +1,10 @@
+using UnityEngine;
+using Steamworks;
+
+/// <summary>
+/// The attribute allows only one per GameObject; the class has no members here.
+/// </summary>
+[DisallowMultipleComponent]
+class SteamManager : MonoBehaviour {
+
+}

@@ -1,4 +1,4 @@
-using Data;
+using static Data;
 using UnityEngine;
 
 //这是和JSON文件对应的类

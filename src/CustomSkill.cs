@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Data;
+using static Data;
 
 /// <summary>
 /// 自定义技能计时器

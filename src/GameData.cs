@@ -941,6 +941,6 @@ public class GameData
         }
         // The level's own load mode decides first: Def defers to the game-wide deathReload flag,
         // DeathReload always reloads, and any other mode means no reload.
-        return level.ld.lm == LevelData.LoadMode.Def && Gatd.deathReload || Level.GetCurrentLevel().ld.lm == LevelData.LoadMode.DeathReload;
+        return level.ld.lm == LevelData.LoadMode.None && Gatd.deathReload || Level.GetCurrentLevel().ld.lm == LevelData.LoadMode.DeathReload;
     }
 }

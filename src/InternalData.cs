@@ -4,6 +4,9 @@ using UnityEngine;
 
 public class InternalData  {
 
+    /// <summary>The key of UI_GameDisplayPanel's saved state.</summary>
+    public const string gdpd_file = "[GameDisplayPanelData]";
+
     public InternalData() {
     }
 

@@ -400,7 +400,7 @@ public class Multiplayer : MonoBehaviour
 
 	public void GetAllRoomInfo(NetManager.D_NetCallbackInfo callback)
 	{
-		if (nm == null)
+		if (this.nm == null)
 			return;
 		NetMessage nm = NetMessage.Create(TYPE_ALL_ROOM_LIST, null);
 		nm.userInfo = User.GetUserInfo();

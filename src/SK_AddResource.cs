@@ -1,6 +1,5 @@
 using UnityEngine;
-using Data;
-using EditCore;
+using static Data;
 
 /// <summary>
 /// 添加玩家资源

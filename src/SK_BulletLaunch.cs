@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Data;
+using static Data;
 
 /// <summary>
 /// 发射子弹技能

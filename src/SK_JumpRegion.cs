@@ -77,7 +77,7 @@ public class SK_JumpRegion : Skill
     /// <summary>
     /// 指定方向进入失效
     /// </summary>
-    public UnitCollider.CollisionInfo.CollisionDirection fd = UnitCollider.CollisionInfo.CollisionDirection.无;
+    public UnitCollider.CollisionInfo.CollisionDirection fd = UnitCollider.CollisionInfo.CollisionDirection.None;
 
     /// <summary>
     /// 进入时跳跃次数
@@ -179,7 +179,7 @@ public class SK_JumpRegion : Skill
     {
         base.OnEnter_CollisionInfo(ci);
         // Entering from direction fd does not activate the zone; any other direction does.
-        if (fd == UnitCollider.CollisionInfo.CollisionDirection.无 || !ci.Comparison(fd))
+        if (fd == UnitCollider.CollisionInfo.CollisionDirection.None || !ci.Comparison(fd))
         {
             Enter_Unit(ci.unit);
         }

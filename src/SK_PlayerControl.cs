@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using AnimatorDynamics;
 using UnityEngine.UI;
-using ModData;
 using Newtonsoft.Json;
 
 [SkillInfo(Name = "玩家控制")]

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Data;
+using static Data;
 
 /// <summary>
 /// Has no members.

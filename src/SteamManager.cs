@@ -1,5 +1,4 @@
 using UnityEngine;
-using Steamworks;
 
 /// <summary>
 /// The attribute allows only one per GameObject; the class has no members here.

@@ -3035,7 +3035,7 @@ public class UI_GameFielSelectPanel : MonoBehaviour
             confirmButton.gameObject.SetActive(true);
             // Delete is offered for local non-Aikesi levels and for downloaded copies of server
             // levels.
-            if ((!gid.IsAikesiPath && !gid.IsLocatedOnTheServer) || 
+            if ((!gid.IsBelvanexPath && !gid.IsLocatedOnTheServer) || 
                 (gid.LocalPath != null && gid.IsLocatedOnTheServer))
             {
                 SetDeleteButtonActive(true);

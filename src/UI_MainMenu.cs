@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
-using RDNetwork;
 using System;
 
 //本类用于控制主菜单；

@@ -1,0 +1,6 @@
+public enum GamePlatform
+{
+    PC,
+    Phone,
+    MainStandalone
+}

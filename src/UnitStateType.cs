@@ -1,0 +1,5 @@
+public enum UnitStateType
+{
+    Death,
+    Pause
+}

@@ -631,9 +631,7 @@ public class Game_Online : MonoBehaviour
     {
         if (jti.content == "Y")
         {
-            ServerInfo si = new ServerInfo();
-            si.ip = "203.0.113.10";
-            si.port = 6000;
+            ServerInfo si = ServerInfo.GetSetting("OLServer");
             RunNet(si);
         }
     }

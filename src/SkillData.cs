@@ -1,7 +1,7 @@
 /// <summary>
-/// A skill's data.
+/// A skill's data: which Skill class it stands for. The built-in ones come from SkillDataArray.
 /// </summary>
-public class SkillData
+public class SkillData : ObjectData
 {
     /// <summary>Which units a skill is placed on.</summary>
     public enum TargetType
@@ -9,5 +9,15 @@ public class SkillData
         All,
         PlayerUnit,
         NonPlayerUnit
+    }
+
+    /// <summary>
+    /// 技能类名(例如 "SK_Spring")
+    /// </summary>
+    public string type;
+
+    public SkillData()
+    {
+        name = "技能";
     }
 }

@@ -257,7 +257,7 @@ public class UI_Net : MonoBehaviour
         try
         {
             sendSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            IPEndPoint ipe = new IPEndPoint(IPAddress.Broadcast, 6000);
+            IPEndPoint ipe = new IPEndPoint(IPAddress.Parse(ServerInfo.GetSetting("LanBroadcast").ip), 6000);
             // Payload is the text "host:" followed by the first IPv4 address, or by nothing when
             // none is found.
             string sendStr = "host:" + GetLocalIP();

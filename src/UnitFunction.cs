@@ -159,9 +159,9 @@ public class UnitFunction : FunctionRoot_Action
     [FunctionInfoAttribute(Name = "为单位添加力", Text = "为·添加一个角度为·大小为·的力", Explain = "如果单位身上没有刚体则无效")]
     static public void Unit_AddForce(Unit unit, float angle, float force)
     {
-        // Only MovingUnit has r2d; other units are left untouched.
-        if (unit && (unit as MovingUnit))
-            ((MovingUnit)unit).r2d.AddForce(Tool.AngleToVector(angle) * force);
+        // Only PhysicsUnit has r2d; other units are left untouched.
+        if (unit && (unit as PhysicsUnit))
+            ((PhysicsUnit)unit).r2d.AddForce(Tool.AngleToVector(angle) * force);
     }
     #endregion
 }

@@ -1,0 +1,7 @@
+/// <summary>
+/// 动作组
+/// A trigger's actions: Run runs them in order. JSON: {"fd": [ ... ]}.
+/// </summary>
+public class ActionDataArray : FunctionDataArray
+{
+}

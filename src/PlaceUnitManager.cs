@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// 放置单位管理: places units on the editor's grid and keeps every placement. A unit is placed on the
+/// grid cell of the point (or on every cell of a rectangle), in the current level, when the unit
+/// allows it (UnitData.PlaceDetection) and its placement limit is not reached.
+/// E_OnCreatePlaceUnitEnd tells of each batch placed, E_OnDeletePlaceUnit of each one removed.
+/// </summary>
+public static class PlaceUnitManager
+{
+    public delegate void D_OnCDPlaceUnitEnd(PlaceUnit[] pus);
+    public delegate void D_OnCDPlaceUnit(PlaceUnit pu);
+
+    public static event D_OnCDPlaceUnitEnd E_OnCreatePlaceUnitEnd;
+    public static event D_OnCDPlaceUnit E_OnDeletePlaceUnit;
+
+    private static List<PlaceUnit> list = new List<PlaceUnit>();
+
+    /// <summary>
+    /// Every live placement.
+    /// </summary>
+    public static PlaceUnit[] GetAllPlaceUnit()
+    {
+        list.RemoveAll(pu => pu == null);
+        return list.ToArray();
+    }
+
+    /// <summary>
+    /// The first placement of ud, null for none.
+    /// </summary>
+    public static PlaceUnit GetPlaceUnit(UnitData ud)
+    {
+        list.RemoveAll(pu => pu == null);
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (list[i].UD == ud)
+            {
+                return list[i];
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The grid cell a world point falls in.
+    /// </summary>
+    public static Vector2 ToGrid(Vector2 pos)
+    {
+        Vector2 size = GridData.GridSize;
+        if (size.x <= 0 || size.y <= 0)
+        {
+            return pos;
+        }
+        return Tool.WorldPosToGridWorldPos(pos);
+    }
+
+    /// <summary>
+    /// Places ud on the grid cell of pos; null when it may not be placed.
+    /// </summary>
+    public static PlaceUnit CreatePlaceUnit(UnitData ud, Vector2 pos, bool canEdit = true)
+    {
+        PlaceUnit pu = Place(ud, ToGrid(pos), canEdit);
+        if (pu != null)
+        {
+            RaiseCreateEnd(new PlaceUnit[] { pu });
+        }
+        return pu;
+    }
+
+    /// <summary>
+    /// Places ud on every grid cell from the cell of a to the cell of b (矩形放置), as far as it may
+    /// be placed.
+    /// </summary>
+    public static PlaceUnit[] CreatePlaceUnit(UnitData ud, Vector2 a, Vector2 b, bool canEdit = true)
+    {
+        List<PlaceUnit> pus = new List<PlaceUnit>();
+        Vector2 size = GridData.GridSize;
+        if (size.x <= 0 || size.y <= 0)
+        {
+            size = GridData.InitGridSize;
+        }
+        Vector2 from = ToGrid(Vector2.Min(a, b));
+        Vector2 to = ToGrid(Vector2.Max(a, b));
+        int nx = Mathf.RoundToInt((to.x - from.x) / size.x);
+        int ny = Mathf.RoundToInt((to.y - from.y) / size.y);
+        bool refused = false;
+        for (int y = 0; y <= ny && !refused; y++)
+        {
+            for (int x = 0; x <= nx; x++)
+            {
+                PlaceUnit pu = Place(ud, from + new Vector2(x * size.x, y * size.y), canEdit);
+                if (pu == null)
+                {
+                    // A refused unit (limit, start point) is refused on every other cell too.
+                    refused = true;
+                    break;
+                }
+                pus.Add(pu);
+            }
+        }
+        if (pus.Count > 0)
+        {
+            RaiseCreateEnd(pus.ToArray());
+        }
+        return pus.ToArray();
+    }
+
+    static PlaceUnit Place(UnitData ud, Vector2 pos, bool canEdit)
+    {
+        if (ud == null)
+        {
+            return null;
+        }
+        if (canEdit)
+        {
+            if (!CanPlaceMore(ud))
+            {
+                UI_Aikesi.Instance.AddTextContent("[" + ud.name + "] 最多只能放置 " + ud.GetMaxPlaceNumber() + " 个！", 4);
+                return null;
+            }
+            if (!ud.PlaceDetection())
+            {
+                return null;
+            }
+        }
+        Transform parent = null;
+        Level level = LevelManager.CurrentLevel;
+        if (level)
+        {
+            parent = level.transform;
+        }
+        PlaceUnit pu = PlaceUnit.Create(ud, pos, canEdit, parent);
+        list.Add(pu);
+        return pu;
+    }
+
+    /// <summary>
+    /// A unit with a limit (GetMaxPlaceNumber 0 or more) may have that many editable placements.
+    /// </summary>
+    static bool CanPlaceMore(UnitData ud)
+    {
+        int max = ud.GetMaxPlaceNumber();
+        if (max < 0)
+        {
+            return true;
+        }
+        int count = 0;
+        list.RemoveAll(pu => pu == null);
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (list[i].UD == ud && list[i].CanEdit)
+            {
+                count++;
+            }
+        }
+        return count < max;
+    }
+
+    static void RaiseCreateEnd(PlaceUnit[] pus)
+    {
+        if (E_OnCreatePlaceUnitEnd != null)
+        {
+            E_OnCreatePlaceUnitEnd(pus);
+        }
+    }
+
+    /// <summary>
+    /// Removes a placement.
+    /// </summary>
+    public static void DeletePlaceUnit(PlaceUnit pu)
+    {
+        if (pu == null || !list.Contains(pu))
+        {
+            return;
+        }
+        list.Remove(pu);
+        if (E_OnDeletePlaceUnit != null)
+        {
+            E_OnDeletePlaceUnit(pu);
+        }
+        Object.Destroy(pu.gameObject);
+    }
+
+    /// <summary>
+    /// Shows every placement with its unit's current sprite.
+    /// </summary>
+    public static void UpdateAllPlaceUnit()
+    {
+        list.RemoveAll(pu => pu == null);
+        for (int i = 0; i < list.Count; i++)
+        {
+            list[i].UpdateSprite();
+        }
+    }
+
+    /// <summary>
+    /// A placement destroyed with its level leaves the list.
+    /// </summary>
+    public static void Forget(PlaceUnit pu)
+    {
+        list.Remove(pu);
+    }
+}

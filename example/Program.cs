@@ -10,10 +10,12 @@ using UnityEngine.UI;
 /// Starts the game at its main menu, runs the frame loop and follows an input script (a file, or standard input).
 /// Commands, one a line ('#' starts a comment):
 ///   frames N | seconds S               run N frames, or S seconds of frames
+///   wait S                             run frames at their pace for S seconds of real time (a server's replies)
 ///   down KEY | up KEY | press KEY [N]  key down, key up, or held for N frames (default 1); KEY is a Unity KeyCode name
 ///   mouse X Y                          move the mouse (screen pixels)
-///   click NAME-OR-TEXT                 pointer down, up and click on an object found by its name or its shown text
+///   click NAME-OR-TEXT                 pointer down, up and click on an object found by its name (or "Parent/Name") or its shown text
 ///   type NAME-OR-TEXT = TEXT           type TEXT into an input field found by its name or its shown text
+///   choose NAME-OR-TEXT = N            choose option N of a dropdown found by its name or its shown text
 ///   print                              print the screen
 /// At the end of the script the program quits as Unity would (OnApplicationQuit).
 /// </summary>
@@ -45,6 +47,9 @@ public static class Program
         {
             case "frames": Engine.Run(int.Parse(rest)); break;
             case "seconds": Engine.Run((int)System.Math.Round(float.Parse(rest) / Time.FrameTime)); break;
+            case "wait":
+                for (var end = DateTime.Now.AddSeconds(float.Parse(rest)); DateTime.Now < end; System.Threading.Thread.Sleep((int)(Time.FrameTime * 1000))) Engine.Step();
+                break;
             case "down": Input.SetKey(Key(rest), true); Engine.Step(); break;
             case "up": Input.SetKey(Key(rest), false); Engine.Step(); break;
             case "press":
@@ -68,6 +73,11 @@ public static class Program
                 field.onEndEdit.Invoke(field.text);
                 Engine.Step();
                 break;
+            case "choose":
+                var dd = Find(rest.Substring(0, rest.IndexOf('=')).Trim()).GetComponentInParent<Dropdown>() ?? throw new Exception("no dropdown there");
+                dd.value = int.Parse(rest.Substring(rest.IndexOf('=') + 1));
+                Engine.Step();
+                break;
             case "print": Print(); break;
             default: throw new Exception("unknown command " + w[0]);
         }
@@ -75,13 +85,15 @@ public static class Program
 
     static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 
-    /// <summary>An active object by its name, else by the text it shows (whole, then a part).</summary>
+    /// <summary>An active object by its name (or the end of its path, "Parent/Name"), else by the text it shows (whole,
+    /// "Parent/text" below a parent, then a part).</summary>
     static GameObject Find(string what)
     {
         var all = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).ToList();
         var texts = UnityEngine.Object.FindObjectsOfType<Text>();
-        return all.FirstOrDefault(g => g.name == what)
+        return all.FirstOrDefault(g => g.name == what || PathOf(g.transform).EndsWith("/" + what))
             ?? texts.FirstOrDefault(t => t.text == what)?.gameObject
+            ?? texts.FirstOrDefault(t => what.Contains('/') && t.text == what[(what.LastIndexOf('/') + 1)..] && PathOf(t.transform).Contains("/" + what[..what.LastIndexOf('/')] + "/"))?.gameObject
             ?? texts.FirstOrDefault(t => t.text != null && t.text.Contains(what))?.gameObject
             ?? throw new Exception("nothing named or showing \"" + what + "\"");
     }
@@ -100,7 +112,8 @@ public static class Program
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-    /// <summary>Every active Text with its path (buttons marked), then every active unit with its position.</summary>
+    /// <summary>Every active Text with its path (buttons marked), then every active unit and recording's ghost with its position,
+    /// and in the editor every placed unit (its picture) and the mini map's camera and view frame.</summary>
     static void Print()
     {
         Console.WriteLine("== screen, frame " + Time.frameCount + " ==");
@@ -115,5 +128,11 @@ public static class Program
             Vector3 p = u.transform.position;
             Console.WriteLine($"unit {u.name} ({p.x:F2}, {p.y:F2})");
         }
+        foreach (var g in UnityEngine.Object.FindObjectsOfType<UnitPlayback>())
+            Console.WriteLine($"ghost {g.name} ({g.transform.position.x:F2}, {g.transform.position.y:F2})");
+        foreach (var pu in UnityEngine.Object.FindObjectsOfType<PlaceUnit>())
+            Console.WriteLine($"placed {pu.ID} {pu.UD.id} ({pu.transform.position.x:F2}, {pu.transform.position.y:F2}) picture {pu.GetComponent<SpriteRenderer>().sprite?.name} {pu.GetComponent<SpriteRenderer>().sprite?.rect.size}");
+        foreach (var mm in UnityEngine.Object.FindObjectsOfType<UI_MiniMap>())
+            Console.WriteLine($"mini map: camera ({mm.WorldCamera.transform.position.x:F2}, {mm.WorldCamera.transform.position.y:F2}), view frame at {mm.displayRangeImage.rectTransform.anchoredPosition} size {mm.displayRangeImage.rectTransform.sizeDelta}");
     }
 }

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// 事件组
-/// A trigger's events: static events marked [FunctionInfo], e.g. {"fd": [ {"f": "Game.E_GameStart"} ]}.
+/// A trigger's events: static events marked [FunctionInfo], e.g. {"fd": [ {"f": "Game.E_GameStart"} ]},
+/// and unit events, e.g. {"f": "Unit.E_PlayerUnit", "p": ["CollisionStart"]}.
 /// </summary>
 public class EventDataArray : FunctionDataArray
 {

@@ -44,7 +44,7 @@ public class ExpressGratitude : MonoBehaviour
 
         if (segList == null)
         {
-            TextAsset ta = Resources.Load<TextAsset>("Tool\\EG");
+            TextAsset ta = Resources.Load<TextAsset>("Tool/EG");
             string s = ta.text;
             segList = XJson.ToObject<string[]>(s);
         }

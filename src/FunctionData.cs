@@ -136,12 +136,13 @@ public class FunctionData
     }
 
     /// <summary>
-    /// Whether the named member is an event (what EventDataArray hooks triggers onto).
+    /// Whether the named member is an event (what EventDataArray hooks triggers onto), or a method
+    /// marked Type "E" that hooks the trigger being registered itself (the unit events of Unit).
     /// </summary>
     internal bool IsEvent()
     {
         MemberInfo[] ms = GetMembers();
-        return ms.Length > 0 && ms[0] is EventInfo;
+        return ms.Length > 0 && (ms[0] is EventInfo || ms[0] is MethodInfo && ms[0].GetCustomAttribute<FunctionInfoAttribute>(true).Type == "E");
     }
 
     private MemberInfo[] GetMembers()

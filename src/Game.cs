@@ -669,6 +669,13 @@ public class Game : MonoBehaviour
         {
             cu.SetUnitAnimation(gd.ada.GetAnimationData("Player2"));
         }
+        // The skin chosen in the main menu dresses the main player (none chosen: the level's own).
+        GameSkinManager.GameSkin skin = GameSkinManager.GetInstance().GetCurrentGameSkin();
+        if (player.IsMainPlayer() && skin != null && skin.ad != null)
+        {
+            cu.SetUnitAnimation(skin.ad);
+            if (skin.color != default(Color)) cu.SetColor(skin.color);
+        }
 
         cu.SetCollisionLayer("Player");
 

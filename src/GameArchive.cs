@@ -115,8 +115,10 @@ public class GameArchive
             GameArchiveArray.Save(gameID, gaa);
         }
         gd.gameArchiveDataArray = gaa;
-        // The next read of gd.Gad then finds no archive and starts a new one.
+        // The next read of gd.Gad (and of the game's cached archive, which the game saves on quit)
+        // then finds no archive and starts a new one.
         gd.Gad = null;
+        Game.CacheGameArchiveData = null;
     }
 
     /// <summary>

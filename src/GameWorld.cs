@@ -131,9 +131,9 @@ public static class GameWorld
     }
 
     /// <summary>
-    /// Puts the result of a world level (gd.Cd, its best by stars kept) into the world's archive and,
-    /// when the player goes on to the level of ngi, moves the world's start to that level's gate; then
-    /// saves the world's archive.
+    /// Puts the result of a world level (gd.Cd, its best by stars kept, with the fastest time of all its
+    /// clears) into the world's archive and, when the player goes on to the level of ngi, moves the world's
+    /// start to that level's gate; then saves the world's archive.
     /// </summary>
     public static void SaveClearanceData(GameData gd, GameData.NextGameInfo ngi)
     {
@@ -146,9 +146,15 @@ public static class GameWorld
         if (cd != null && cd.gameID != null)
         {
             GameArchiveData.ClearanceData old = wgad.GetClearanceData(cd.gameID);
+            // The fastest time of all the clears is kept, whichever result is kept.
+            cd.fastestTime = old != null && old.fastestTime > 0 ? Mathf.Min(old.fastestTime, cd.useTime) : cd.useTime;
             if (old == null || cd.star >= old.star)
             {
                 wgad.AddClearanceData(cd);
+            }
+            else
+            {
+                old.fastestTime = cd.fastestTime;
             }
         }
         if (ngi != null && ngi.returnLevelID != null)

@@ -5,9 +5,10 @@ using UnityEngine;
 /// "[LoadEnd]" every half second until the host answers "[StartGame]"; the host starts once every player of the
 /// other machines has loaded (Player.isLoadEnd), and both call Game.GameStart_. It carries out what the other side
 /// sends: "[RestartGame]", "[ReGame]", "[Win]" (player id) and "[QuitGame]" from Game, and the deaths and revivals
-/// of each machine's own player ("[PlayerDeath]", "[PlayerRevive]", player id), which the host passes on to every
-/// client. A request from a client ("[RestartGame]", "[ReGame]", "[Win]", "[QuitGame]") is carried out by the host
-/// for everyone.
+/// of each machine's own player ("[PlayerDeath]", "[PlayerRevive]", player id) and where its unit is ("[UnitPos]",
+/// sent when it moved), which the host passes on to every client: the units of the other machines' players do not
+/// move by themselves (Game.AddPlayerUnit freezes them), they are put where their machine says. A request from a
+/// client ("[RestartGame]", "[ReGame]", "[Win]", "[QuitGame]") is carried out by the host for everyone.
 /// </summary>
 public class NetGame : MonoBehaviour
 {
@@ -19,6 +20,16 @@ public class NetGame : MonoBehaviour
     const string QUIT_GAME = "[QuitGame]";
     const string PLAYER_DEATH = "[PlayerDeath]";
     const string PLAYER_REVIVE = "[PlayerRevive]";
+    const string UNIT_POS = "[UnitPos]";
+
+    /// <summary>
+    /// Where a player's unit is.
+    /// </summary>
+    class UnitPos
+    {
+        public int id;
+        public VectorData pos;
+    }
 
     /// <summary>
     /// Seconds between two "[LoadEnd]" of a waiting client.
@@ -30,6 +41,7 @@ public class NetGame : MonoBehaviour
     Game game;
     bool isStart;
     float loadEndTime;
+    Vector3 lastPos;
 
     public static NetGame GetInstance()
     {
@@ -117,6 +129,10 @@ public class NetGame : MonoBehaviour
 
     void Update()
     {
+        if (game != null && isStart)
+        {
+            SendUnitPos();
+        }
         if (game == null || isStart || !NM.IsClient)
         {
             return;
@@ -125,6 +141,29 @@ public class NetGame : MonoBehaviour
         if (loadEndTime <= 0f)
         {
             SendLoadEnd();
+        }
+    }
+
+    /// <summary>
+    /// Tells the other machines where this machine's player's unit is, when it moved.
+    /// </summary>
+    void SendUnitPos()
+    {
+        Player p = Player.GetLocalPlayer();
+        Unit unit = p != null ? p.uc.GetUnit(0) : null;
+        if (unit == null || unit.transform.position == lastPos)
+        {
+            return;
+        }
+        lastPos = unit.transform.position;
+        NetMessage m = NetMessage.Create(UNIT_POS, new UnitPos() { id = p.GetPlayerID(), pos = VectorData.Create(lastPos) });
+        if (NM.IsServer)
+        {
+            NM.SendAll(m);
+        }
+        else
+        {
+            NM.SendToServer(m);
         }
     }
 
@@ -230,6 +269,19 @@ public class NetGame : MonoBehaviour
                     NM.SendAll(NetMessage.Create(nci.type, nci.GetData<int>()));
                 }
                 SetRemotePlayerState(nci.GetData<int>(), nci.type == PLAYER_DEATH);
+                break;
+            case UNIT_POS:
+                UnitPos up = nci.GetData<UnitPos>();
+                Player posPlayer = up != null ? PlayerManager.GetPlayer_ID(up.id) : null;
+                if (posPlayer == null || posPlayer.IsLocalPlayer || posPlayer.uc.GetUnit(0) == null)
+                {
+                    break;
+                }
+                if (isServer)
+                {
+                    NM.SendAll(NetMessage.Create(UNIT_POS, up));
+                }
+                posPlayer.uc.GetUnit(0).transform.position = up.pos.ToVector3();
                 break;
         }
     }

@@ -6,7 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// Applies stored attribute values (ObjectAttributesData) to objects: the public field (or settable property)
-/// named by the value, converted to its type. A unit field takes a unit ID (a unit array, an array of them).
+/// named by the value, converted to its type. A unit field takes a unit ID (a unit array, an array of them), a
+/// level field a level ID.
 /// </summary>
 public static class ObjectAttributesEditor
 {
@@ -55,6 +56,10 @@ public static class ObjectAttributesEditor
         if (typeof(Unit).IsAssignableFrom(type))
         {
             return UnitManager.GetInstance().GetUnit(value.ToString());
+        }
+        if (typeof(Level).IsAssignableFrom(type))
+        {
+            return LevelManager.GetLevel(value.ToString());
         }
         if (type.IsArray && typeof(Unit).IsAssignableFrom(type.GetElementType()))
         {

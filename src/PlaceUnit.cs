@@ -12,6 +12,19 @@ public class PlaceUnit : MonoBehaviour
     private SpriteRenderer sr;
 
     /// <summary>
+    /// The placed unit as its level keeps it (LevelData.puda): its ID, unit data, place and own values.
+    /// </summary>
+    public PlaceUnitData pud;
+
+    /// <summary>
+    /// The unit's ID in the game (PlaceUnitData.id).
+    /// </summary>
+    public string ID
+    {
+        get { return pud != null ? pud.id : null; }
+    }
+
+    /// <summary>
     /// The unit this placement is of.
     /// </summary>
     public UnitData UD

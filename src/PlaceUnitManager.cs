@@ -1,11 +1,13 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// 放置单位管理: places units on the editor's grid and keeps every placement. A unit is placed on the
 /// grid cell of the point (or on every cell of a rectangle), in the current level, when the unit
-/// allows it (UnitData.PlaceDetection) and its placement limit is not reached.
-/// E_OnCreatePlaceUnitEnd tells of each batch placed, E_OnDeletePlaceUnit of each one removed.
+/// allows it (UnitData.PlaceDetection) and its placement limit is not reached; the level's data
+/// (LevelData.puda) gains the placed unit with a new ID, and loses it when it is removed.
+/// E_OnCreatePlaceUnitEnd tells of each batch placed (or loaded), E_OnDeletePlaceUnit of each one removed.
 /// </summary>
 public static class PlaceUnitManager
 {
@@ -43,7 +45,16 @@ public static class PlaceUnitManager
     }
 
     /// <summary>
-    /// The grid cell a world point falls in.
+    /// The placement of that unit ID, null for none.
+    /// </summary>
+    public static PlaceUnit GetPlaceUnit(string id)
+    {
+        list.RemoveAll(pu => pu == null);
+        return id == null ? null : list.Find(pu => pu.ID == id);
+    }
+
+    /// <summary>
+    /// The centre of the grid cell a world point falls in (where a level's units stand).
     /// </summary>
     public static Vector2 ToGrid(Vector2 pos)
     {
@@ -52,7 +63,34 @@ public static class PlaceUnitManager
         {
             return pos;
         }
-        return Tool.WorldPosToGridWorldPos(pos);
+        Vector2 o = GridData.GridOffset;
+        return new Vector2((Mathf.Floor((pos.x - o.x) / size.x) + 0.5f) * size.x + o.x, (Mathf.Floor((pos.y - o.y) / size.y) + 0.5f) * size.y + o.y);
+    }
+
+    /// <summary>
+    /// Shows the units placed in a level (its data), editable unless the world editor has them.
+    /// </summary>
+    public static PlaceUnit[] Load(Level level)
+    {
+        List<PlaceUnit> pus = new List<PlaceUnit>();
+        GameData gd = GameData.GetInstance();
+        PlaceUnitData[] puds = level && level.ld.puda != null ? level.ld.puda.pudArray : new PlaceUnitData[0];
+        for (int i = 0; i < puds.Length; i++)
+        {
+            PlaceUnitData pud = puds[i];
+            Vector3 p = pud.pos != null ? pud.pos.ToVector3() : Vector3.zero;
+            PlaceUnit pu = PlaceUnit.Create(gd.uda.GetUnitData(pud.udID), p, EditorManager.GetEditorMode() != EditorManager.EditorMode.World, level.transform);
+            pu.pud = pud;
+            if (pud.scale != null)
+            {
+                pu.transform.localScale = pud.scale.ToVector2();
+            }
+            pu.transform.eulerAngles = new Vector3(0, 0, pud.rotate);
+            list.Add(pu);
+            pus.Add(pu);
+        }
+        RaiseCreateEnd(pus.ToArray());
+        return pus.ToArray();
     }
 
     /// <summary>
@@ -131,8 +169,36 @@ public static class PlaceUnitManager
             parent = level.transform;
         }
         PlaceUnit pu = PlaceUnit.Create(ud, pos, canEdit, parent);
+        pu.pud = new PlaceUnitData { id = NewID(), udID = ud.id, pos = new VectorData(pos.x, pos.y) };
+        if (level)
+        {
+            if (level.ld.puda == null)
+            {
+                level.ld.puda = new PlaceUnitDataArray();
+            }
+            level.ld.puda.pudArray = Tool.ArrayAddObject(level.ld.puda.pudArray, pu.pud);
+        }
         list.Add(pu);
         return pu;
+    }
+
+    /// <summary>
+    /// A unit ID no unit of the game has: the unit prefix (IDData) and the next number of its counter.
+    /// </summary>
+    static string NewID()
+    {
+        GameData gd = GameData.GetInstance();
+        string prefix = IDData.typeNameDic[typeof(Unit)];
+        long n;
+        gd.idd.idDic.TryGetValue(prefix, out n);
+        string id;
+        do
+        {
+            id = prefix + (++n);
+        }
+        while (gd.lda.ldArray.Any(ld => ld.puda != null && ld.puda.pudArray.Any(p => p.id == id)));
+        gd.idd.idDic[prefix] = n;
+        return id;
     }
 
     /// <summary>
@@ -175,6 +241,11 @@ public static class PlaceUnitManager
             return;
         }
         list.Remove(pu);
+        Level level = pu.GetComponentInParent<Level>();
+        if (level && level.ld.puda != null)
+        {
+            level.ld.puda.pudArray = level.ld.puda.pudArray.Where(p => p != pu.pud).ToArray();
+        }
         if (E_OnDeletePlaceUnit != null)
         {
             E_OnDeletePlaceUnit(pu);

@@ -19,8 +19,8 @@ public class ReturnFunctionManager
     [FunctionInfoAttribute(Name = "从变量中获取", Text = "变量:·")]
     static public object GetVariableValue(string name)
     {
-        // Reads EventManager.varDataDic, not VarManager.varDataDic, so values set through
-        // VarManager's global setters are not seen here.
+        // EventManager.varDataDic is VarManager.varDataDic, so this sees what VarManager's global
+        // setters stored.
         if (EventManager.varDataDic.ContainsKey(name))
         {
             return EventManager.varDataDic[name];
@@ -39,8 +39,7 @@ public class ReturnFunctionManager
     public static Unit lastCreatedUnit;
 
     /// <summary>
-    /// Only as fresh as whatever last assigned lastCreatedUnit; UnitFunction.Create does not set it
-    /// in the code shown.
+    /// The unit Unit.Create made last (UnitFunction.Create goes through it).
     /// </summary>
     [FunctionInfoAttribute(Name = "最后创建的单位", Explain = "当你创建完一个单位后，可以用这个函数获取")]
     static public Unit GetLastCreatedUnit()

@@ -376,12 +376,13 @@ public class SK_LoadGame : InteractiveSkill, IPointing
         if (gd != null)
         {
             OnStartGame();
+            // The next gates' paths are read while the world is still the current game.
+            if (nextLevelSK != null)
+                gd.SetNextGameInfo(nextLevelSK);
             // The global game data is swapped in before the scene loads, and the load settings are
             // filled in right after.
             GameData.SetInstance(gd);
             Scene.LoadGameScene();
-            if (nextLevelSK != null)
-                gd.SetNextGameInfo(nextLevelSK);
             Game.gli.loadMode = GameLoadInfo.GameLoadMode.World;
             Game.gli.gameMode = GameMode.None;
             Game.gli.clearGameArchiveData = cga;

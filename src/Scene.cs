@@ -7,8 +7,9 @@ using UnityEngine.EventSystems;
 /// 场景
 /// Loads the game's scenes by name: "MainMenu" (the main menu), "Game" (a level being played) and
 /// "GameEditor_" (the level editor). A load is deferred to the end of the frame (after the delay, in
-/// real time), so the caller can still set what the new scene reads (Game.gli). Then every root object
-/// that DontDestroyOnLoad does not keep is destroyed at once (the old Game's OnDisable runs first), the
+/// real time, during which the loading scene "Load" shows), so the caller can still set what the new
+/// scene reads (Game.gli). Then every root object that DontDestroyOnLoad does not keep is destroyed at
+/// once (the old Game's OnDisable runs first), the
 /// new scene's root objects are made in code as the scene held them, ES_OnLoadSceneEnd is raised, and
 /// in the game scene the game is started (Game.GameStart).
 /// </summary>
@@ -17,6 +18,7 @@ public static class Scene
     public const string MainMenuScene = "MainMenu";
     public const string GameScene = "Game";
     public const string EditorScene = "GameEditor_";
+    public const string LoadingScene = "Load";
 
     /// <summary>
     /// What a load of the game scene takes along: the game data that becomes GameData's instance when
@@ -122,6 +124,9 @@ public static class Scene
         {
             if (delay > 0)
             {
+                // The loading scene (LoadAnimation) takes the old scene's place for the delay.
+                yield return new WaitForEndOfFrame();
+                Switch(LoadingScene, null);
                 yield return new WaitForSecondsRealtime(delay);
             }
             yield return new WaitForEndOfFrame();
@@ -170,6 +175,10 @@ public static class Scene
             else if (name == EditorScene)
             {
                 CreateEditorScene();
+            }
+            else if (name == LoadingScene)
+            {
+                CreateLoadingScene();
             }
             else
             {
@@ -236,11 +245,13 @@ public static class Scene
 
     /// <summary>
     /// 主菜单: the start-up scan (Init), a camera, the menu (view UI/UI_MainMenu) on a canvas with the game
-    /// hall (view UI/UI_GameHall) it opens, and the event system.
+    /// hall (view UI/UI_GameHall) it opens and the account panel, and the event system.
     /// </summary>
     static void CreateMainMenuScene()
     {
         CreateRoot("Init").AddComponent<Init>().gameObject.SetActive(true);
+        // The saved settings take effect (the FPS display, the frame rate limit) as when they are saved.
+        ExtendedSetInfoData.Save();
         CreateCamera(GameCamera.DefaultOrthographicSize).gameObject.SetActive(true);
         GameObject canvas = CreateCanvas("Canvas");
         canvas.SetActive(true);
@@ -257,11 +268,18 @@ public static class Scene
                 mm.net.gh = mm.gh;
             }
         }
+        // The account panel (view UI/UI_UserPanel), which opens the player's levels in the hall.
+        GameObject upGO = OBJ.CreateUI("UI/UI_UserPanel", mmGO.transform);
+        if (upGO != null)
+        {
+            upGO.GetComponent<UI_UserPanel>().gameHall = mm.gh;
+        }
     }
 
     /// <summary>
     /// 游戏场景: the Game with its GameTime, the camera that follows the players (GameCamera), a canvas for
-    /// the game's UI and the event system. The game starts once they are made.
+    /// the game's UI with its resource panel, the event system, touch input and, on a phone, the on-screen
+    /// keys. The game starts once they are made.
     /// </summary>
     static void CreateGameScene()
     {
@@ -274,23 +292,72 @@ public static class Scene
         cam.gameObject.AddComponent<GameCamera>();
         cam.gameObject.SetActive(true);
 
-        CreateCanvas("Canvas").SetActive(true);
+        GameObject canvas = CreateCanvas("Canvas");
+        // The HUD's resource counters, listening before the game adds its resources.
+        GameObject grp = new GameObject("UI_GameResourcePanel");
+        grp.transform.SetParent(canvas.transform);
+        grp.AddComponent<UI_GameResourcePanel>().grid = grp.AddComponent<UnityEngine.UI.GridLayoutGroup>();
+        canvas.SetActive(true);
         CreateEventSystem();
+        // Touches reach the units and the touch triggers; on a phone the on-screen keys play.
+        XTouch.GetInstance();
+        if (Data.GamePlatform == GamePlatform.Phone)
+        {
+            UI_VirtualKeyManager.Create(false);
+        }
     }
 
     /// <summary>
-    /// 编辑器场景: the editor's camera (EditorControl) and its UI root (UI_GameEditor) on a canvas.
+    /// 加载场景: a camera, the tip (LoadAnimation.tipsText) on a canvas, the ground, the spike and the running
+    /// character (LoadAnimation with its UnitAnimation, body and collider).
+    /// </summary>
+    static void CreateLoadingScene()
+    {
+        CreateCamera(GameCamera.DefaultOrthographicSize).gameObject.SetActive(true);
+        GameObject canvas = CreateCanvas("Canvas");
+        UnityEngine.UI.Text tips = new GameObject("TipsText").AddComponent<UnityEngine.UI.Text>();
+        tips.transform.SetParent(canvas.transform);
+        canvas.SetActive(true);
+        GameObject ground = CreateRoot("Ground");
+        ground.transform.position = new Vector3(0, -0.5f, 0);
+        ground.AddComponent<BoxCollider2D>().size = new Vector2(10, 1);
+        ground.SetActive(true);
+        GameObject spike = CreateRoot("Spike");
+        spike.transform.position = new Vector3(3, 0.19f, 0);
+        spike.AddComponent<BoxCollider2D>().isTrigger = true;
+        spike.SetActive(true);
+        GameObject kid = CreateRoot("LoadAnimation");
+        kid.transform.position = new Vector3(0, 0.5f, 0);
+        kid.AddComponent<UnitAnimation>();
+        kid.AddComponent<Rigidbody2D>();
+        kid.AddComponent<BoxCollider2D>();
+        LoadAnimation la = kid.AddComponent<LoadAnimation>();
+        la.spike = spike;
+        la.tipsText = tips;
+        kid.SetActive(true);
+    }
+
+    /// <summary>
+    /// 编辑器场景: the editor's camera (EditorControl), the camera over the whole level that the mini map
+    /// shows, the mark that follows the pointer on the grid, the event system and, on an overlay canvas
+    /// (centred on the screen), the editor's UI (view UI/GameEditor/UI_GameEditor).
     /// </summary>
     static void CreateEditorScene()
     {
         Camera cam = CreateCamera(GameCamera.DefaultOrthographicSize);
         cam.gameObject.AddComponent<EditorControl>();
         cam.gameObject.SetActive(true);
-
-        GameObject ui = CreateCanvas("UI_GameEditor");
-        ui.AddComponent<UI_GameEditor>();
-        ui.SetActive(true);
+        Camera levelCam = CreateRoot("LevelCamera").AddComponent<Camera>();
+        levelCam.gameObject.SetActive(true);
+        CreateRoot("Cursor").AddComponent<FollowTouchMove>().gameObject.AddComponent<SpriteRenderer>().gameObject.SetActive(true);
         CreateEventSystem();
+
+        GameObject canvas = CreateCanvas("Canvas");
+        canvas.transform.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0);
+        canvas.SetActive(true);
+        UI_MiniMap mm = OBJ.CreateUI("UI/GameEditor/UI_GameEditor", canvas.transform).GetComponentInChildren<UI_MiniMap>();
+        mm.WorldCamera = cam;
+        mm.LevelCamera = levelCam;
     }
 
     #endregion

@@ -120,6 +120,8 @@ public class TriggerData : ObjectData
         Debug.Log("注册事件：" + name);
         isClose_Game = false;
         isRegister = true;
+        // The unit events (Unit.E_AnyUnit, ...) hook the current trigger.
+        currentTrigger = this;
         if (eventData != null)
         {
             eventData.Run(this);

@@ -51,7 +51,7 @@ public class UI_FloatingText : MonoBehaviour, IPointerClickHandler
 
     public void SetText(string text)
     {
-        uiText.text = text;
+        uiText.text = TextData.GetText(text);
     }
 
     public string GetText()

@@ -403,7 +403,7 @@ public class UI_GameDisplayPanel : MonoBehaviour
     {
         ssSP.E_OnSelect += this.OnSelectSS;
         extraSP.E_OnSelect_C += this.OnSelectExtra;
-        gameSearchButton.onClick.AddListener(OnClickGameSearchButton);
+        gameSearchButton.onClick.AddListener(OnClickGameSearchPanelButton);
 
         gameSP.E_OnSelect += OnSelectGameFile;
         nameEF = UI_EditFrame.CreateInputField(topRt, "关卡名");
@@ -967,6 +967,15 @@ public class UI_GameDisplayPanel : MonoBehaviour
             gid.LocalPath = null;
         }
         
+    }
+    /// <summary>
+    /// Opens the rule search (UI_GameSearchPanel); its results show in this panel's list.
+    /// </summary>
+    void OnClickGameSearchPanelButton()
+    {
+        if (usp == null)
+            usp = UI_GameSearchPanel.Create(transform, gfsp);
+        else usp.Open();
     }
     void OnClickGameSearchConditionButton()
     {

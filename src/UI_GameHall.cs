@@ -219,7 +219,7 @@ public class UI_GameHall : MonoBehaviour
         lastOpenValue = open;
         if (open == "gdp")
         {
-            UI_GameDisplayPanel.Create(SelectGameFileEnd);
+            UI_GameDisplayPanel.Create();
         }
         else
         {
@@ -329,6 +329,8 @@ public class UI_GameHall : MonoBehaviour
     void LoadNetGame(GameInfo gi, PlayerInfo[] pis)
     {
         StopDiscovery();
+        // A level read from its folder (GameInfo.Create) holds the folder only as its full path.
+        gi.gid.LocalPath = gi.gid.LocalPath ?? gi.gid.GetFileFullPath_New();
         for (int i = 0; i < pis.Length; i++)
         {
             // Each machine drives its own player with its first key layout.
@@ -520,17 +522,14 @@ public class UI_GameHall : MonoBehaviour
 
     /// <summary>
     /// Answers UI_Net's broadcasts ("host:&lt;ip&gt;" to NET_PORT) with this hall's GameHallInfo
-    /// (JSON) to DISCOVERY_REPLY_PORT of the asking machine.
+    /// (JSON: the "LanHost" address of the network settings, where NetManager hosts) to
+    /// DISCOVERY_REPLY_PORT of the asking machine, when the settings name its address.
     /// </summary>
     void StartDiscovery(string name)
     {
         StopDiscovery();
         hallName = name;
-        hallIP = UI_Net.GetLocalIP();
-        if (hallIP == null || hallIP.Length <= 0)
-        {
-            hallIP = "127.0.0.1";
-        }
+        hallIP = ServerInfo.GetSetting("LanHost").ip;
         try
         {
             discoverySocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
@@ -574,6 +573,10 @@ public class UI_GameHall : MonoBehaviour
                 if ((address == null || address.Equals(IPAddress.Any)) && IPAddress.TryParse(str.Substring(5), out named))
                 {
                     address = named;
+                }
+                if (!ServerInfo.IsAllowedAddress(address))
+                {
+                    continue;
                 }
                 GameHallInfo ghi = new GameHallInfo();
                 ghi.ip = hallIP;

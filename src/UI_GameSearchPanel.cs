@@ -487,13 +487,14 @@ public class UI_GameSearchPanel:MonoBehaviour
 					AddSearchRules(sr);
 			}
 		}
-		// SearchStart only starts the cooldown; the GameSearchInfo it is given is not used there.
 		SearchStart(gsi);
 	}
 	public void SearchStart(GameSearchInfo gsi)
 	{
 		searchMinTime_ = searchMinTime;
 		searchButton.interactable = false;
+		if(gfsp!=null)
+			gfsp.Load_Find(new GameFileFindInfo(){gsi = gsi},0,-1);
 	}
 	/// <summary>
 	/// Same rules as GameSearchInfo.AddSearchRules, applied to the gsi being built.

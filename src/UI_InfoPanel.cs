@@ -219,7 +219,8 @@ public class UI_InfoPanel : MonoBehaviour
 
         public void SetText(string text)
         {
-            uiText.text = text;
+            // A text starting with '@' is a wording of TextData (with the player's key names).
+            uiText.text = TextData.GetText(text);
         }
 
         /// <summary>

@@ -49,7 +49,8 @@ public class UI_ItemFrame : MonoBehaviour
 
     void UpdateCount()
     {
-        countText.text = "x" + id.GetCanUseCount();
+        // A negative count (use without limit) shows no number, as on the selected item's resource (SK_ItemControl).
+        countText.text = id.GetCanUseCount() < 0 ? string.Empty : "x" + id.GetCanUseCount();
     }
 
     private void Update()

@@ -221,7 +221,7 @@ public class UI_Menu : MonoBehaviour, IPointerClickHandler
 
     void CreateVirtualKeyManager()
     {
-        UI_VirtualKeyManager.Create();
+        UI_VirtualKeyManager.Create(false);
     }
 
     public void Close()

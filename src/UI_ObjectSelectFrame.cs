@@ -24,7 +24,8 @@ public class UI_ObjectSelectFrame : UI_SelectFrame
     }
 
     /// <summary>
-    /// Shows the object: a unit by its sprite and name, any other object by its name.
+    /// Shows the object: a unit by its sprite and name, a placed unit by its unit's sprite and its ID,
+    /// any other object by its name.
     /// </summary>
     public void SetObject(object obj)
     {
@@ -34,6 +35,12 @@ public class UI_ObjectSelectFrame : UI_SelectFrame
             UnitData ud = (UnitData)obj;
             value = ud.id;
             SetObject(ud.GetSprite(), ud.name);
+        }
+        else if (obj is PlaceUnit)
+        {
+            PlaceUnit pu = (PlaceUnit)obj;
+            value = pu.ID;
+            SetObject(pu.UD.GetSprite(), pu.ID);
         }
         else if (obj is ObjectData)
         {

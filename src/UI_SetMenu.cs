@@ -105,6 +105,7 @@ public class UI_SetMenu : MonoBehaviour {
 
     public void SetFullScreenDisplay() {
         Screen.fullScreen = fullScreenDisplayToggle.isOn;
+        Data.SetResolutionData(Screen.width, Screen.height, Screen.fullScreen);
     }
 
     public void OnClickSetVK() {

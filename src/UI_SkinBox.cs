@@ -99,7 +99,7 @@ public class UI_SkinBox : MonoBehaviour {
                 gameObject.SetActive(false);
             }
         }
-        Text bt = button.GetComponentInChildren<Text>();
+        Text bt = button.GetComponentInChildren<Text>(true);
 
         button.interactable = false;
         colorButton.interactable = false;

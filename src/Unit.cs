@@ -18,16 +18,19 @@ public class Unit : MonoBehaviour
     /// <summary>
     /// The other unit of the contact or interaction being handled.
     /// </summary>
+    [FunctionInfo(Name = "目标单位", Type = "R")]
     public static Unit targetUnit;
 
     /// <summary>
     /// The unit whose event is being handled.
     /// </summary>
+    [FunctionInfo(Name = "触发单位", Type = "R")]
     public static Unit triggerUnit;
 
     /// <summary>
     /// The unit whose actions are running ("this unit" of the actions).
     /// </summary>
+    [FunctionInfo(Name = "此单位", Type = "R")]
     public static Unit thisUnit;
 
     /// <summary>
@@ -134,6 +137,7 @@ public class Unit : MonoBehaviour
             unit = go.AddComponent<Unit>();
         }
         unit.Build(ud, cp, um);
+        ReturnFunctionManager.lastCreatedUnit = unit;
         return unit;
     }
 
@@ -805,6 +809,8 @@ public class Unit : MonoBehaviour
     public void OnPlayerInput(ControlKey ck, int state)
     {
         lastInputControlKey = ck;
+        // The lock as the key came: a press that unlocks (the item panel's use key closing it) reaches no other skill.
+        Skill lockSkill = lockKeySkill;
         Skill[] skills = skillList.ToArray();
         for (int i = 0; i < skills.Length; i++)
         {
@@ -826,7 +832,7 @@ public class Unit : MonoBehaviour
             {
                 sk.KeyInputEnd_IgnoreCondition();
             }
-            if (!CanControl(sk))
+            if (!CanControl(sk) || (lockSkill != null && lockSkill != sk))
             {
                 continue;
             }
@@ -917,6 +923,31 @@ public class Unit : MonoBehaviour
         if (!list.Contains(td))
         {
             list.Add(td);
+        }
+    }
+
+    /// <summary>
+    /// Unit events in a trigger's events: the trigger being registered runs when any unit, a player's
+    /// unit, or this unit (Unit.thisUnit when it is registered) raises ue.
+    /// </summary>
+    [FunctionInfo(Name = "任意单位事件", Text = "任意单位·", Type = "E")]
+    public static void E_AnyUnit(UnitEvent ue)
+    {
+        UnitManager.GetInstance().AddRegisteredUnitEventInfo(new RegisteredUnitEventInfo { td = TriggerData.GetCurrentTrigger(), ue = ue });
+    }
+
+    [FunctionInfo(Name = "玩家单位事件", Text = "玩家单位·", Type = "E")]
+    public static void E_PlayerUnit(UnitEvent ue)
+    {
+        UnitManager.GetInstance().AddRegisteredPlayerUnitEventInfo(new RegisteredUnitEventInfo { td = TriggerData.GetCurrentTrigger(), ue = ue });
+    }
+
+    [FunctionInfo(Name = "此单位事件", Text = "此单位·", Type = "E")]
+    public static void E_ThisUnit(UnitEvent ue)
+    {
+        if (thisUnit)
+        {
+            thisUnit.RegisteredUnitEvent(TriggerData.GetCurrentTrigger(), ue);
         }
     }
 

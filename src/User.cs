@@ -139,6 +139,8 @@ public static class User
         }
 
         userInfo = jti.userInfo;
+        // The account's achievements (their level unlocks skins) load once it is logged in.
+        AchievementSystem.GetInstance().InitLoadAchievement(null);
         if (jti.content != null && jti.content.Length > 0)
         {
             PlayerPrefs.SetString(USER_KEY, jti.content);

@@ -216,11 +216,6 @@ public class VarData
         return s == null ? string.Empty : s;
     }
 
-    public override string ToString()
-    {
-        return GetValueText();
-    }
-
     /// <summary>
     /// Finds a type by the name Type.ToString() gives (nested types with "+"), in the game, in the
     /// engine and in the loaded libraries.

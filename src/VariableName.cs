@@ -5,9 +5,4 @@
 public class VariableName
 {
     public string value;
-
-    public override string ToString()
-    {
-        return value;
-    }
 }

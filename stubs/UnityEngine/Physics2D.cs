@@ -187,7 +187,8 @@ namespace UnityEngine
             Vector2 c = t.TransformPoint(LocalCenter);
             var size = ScaledSize(t.lossyScale);
             float a = t.eulerAngles.z * Mathf.Deg2Rad;
-            if (a != 0)
+            // A circle's bounds do not turn with it.
+            if (a != 0 && !(this is CircleCollider2D))
             {
                 float cs = Mathf.Abs(Mathf.Cos(a)), sn = Mathf.Abs(Mathf.Sin(a));
                 size = new Vector2(size.x * cs + size.y * sn, size.x * sn + size.y * cs);
@@ -377,15 +378,20 @@ namespace UnityEngine
 
         internal static void Attach(Collider2D c) { if (!colliders.Exists(x => ReferenceEquals(x, c))) Register(colliders, c); }
 
-        /// <summary>A collider turned off or gone: its contacts end at once, with Exit messages.</summary>
+        /// <summary>A collider turned off or gone: its contacts end at once, with Exit messages (as callbacksOnDisable,
+        /// also to the scripts of an object that has just gone inactive).</summary>
         internal static void Detach(Collider2D c)
         {
             colliders.RemoveAll(x => ReferenceEquals(x, c));
             foreach (var k in passing.Where(e => ReferenceEquals(e.Value.Item1, c) || ReferenceEquals(e.Value.Item2, c)).Select(e => e.Key).ToList()) passing.Remove(k);
             var gone = pairs.Where(p => ReferenceEquals(p.a, c) || ReferenceEquals(p.b, c)).ToList();
             foreach (var p in gone) { pairs.Remove(p); pairMap.Remove(p.key); }
-            foreach (var p in gone) if (p.announced) Announce(p, "Exit");
+            detaching = true;
+            try { foreach (var p in gone) if (p.announced) Announce(p, "Exit"); }
+            finally { detaching = false; }
         }
+
+        static bool detaching;
 
         static RigidbodyType2D TypeOf(Collider2D c) => c.body != null ? c.body.bodyType : RigidbodyType2D.Static;
 
@@ -585,7 +591,7 @@ namespace UnityEngine
 
         static void Send(GameObject g, string message, object arg)
         {
-            if (g == null || !g.activeInHierarchy) return;
+            if (g == null || (!g.activeInHierarchy && !detaching)) return;
             foreach (var c in g.components.ToArray())
                 if (c is MonoBehaviour mb && !mb.destroyed) Engine.Send(mb, message, arg);
         }
@@ -612,7 +618,8 @@ namespace UnityEngine
             {
                 if (skip != null && skip(c)) continue;
                 var box = c.WorldBox();
-                var grown = box.Expanded(half);
+                // A swept box that only touches a collider (as a body resting on it does) slides along it.
+                var grown = box.Expanded(half == Vector2.zero ? half : half - new Vector2(Eps, Eps));
                 float t = 0;
                 if (still ? !grown.Contains(origin) : !grown.Ray(origin, dir, distance, out t)) continue;
                 hits.Add(new RaycastHit2D(c, box.Clamp(origin + dir * t), t));

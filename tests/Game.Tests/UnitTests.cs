@@ -1,0 +1,78 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Units, skills and levels (issue 4), in the game of Data/AG_UnitTest started as Game.LoadGame starts one: a floor of
+/// Wall1 (top at y 1.32) under the origin (1.6, 3), a physics unit with SK_CollisionDeath (target "Player") resting
+/// on its right end, and two level portals, PortalA placed first and pointing at PortalB.
+/// </summary>
+public class UnitTests
+{
+    static Unit StartGame()
+    {
+        Harness.Fresh();
+        string path = Harness.Data("AG_UnitTest");
+        GameInfo gi = GameInfo.Create(path);
+        gi.gid.LocalPath = path;
+        Game.LoadGame(gi, GameLoadInfo.GameLoadMode.Custom, GameMode.None);
+        Engine.Step();
+        return Unit.GetPlayerUnit();
+    }
+
+    [Fact]
+    public void PlayerUnitFallsOntoTheFloorAndStandsOnIt()
+    {
+        Unit player = StartGame();
+        Assert.Equal("Player", player.GetUnitData().id);
+        Assert.Equal(3f, player.GetYPos(), 2);
+
+        Engine.Run(60);
+        float y = player.GetYPos();
+        Assert.InRange(y, 1.32f, 1.6f);
+        Engine.Run(30);
+        Assert.Equal(y, player.GetYPos(), 3);
+    }
+
+    [Fact]
+    public void JumpKeyLiftsThePlayerUnitAndItLandsAgain()
+    {
+        Unit player = StartGame();
+        Engine.Run(60);
+        float ground = player.GetYPos();
+
+        Input.SetKey(KeyCode.J, true);
+        Engine.Run(5);
+        Input.SetKey(KeyCode.J, false);
+        Engine.Run(10);
+        Assert.True(player.GetYPos() > ground + 0.5f);
+
+        Engine.Run(60);
+        Assert.Equal(ground, player.GetYPos(), 2);
+    }
+
+    [Fact]
+    public void UnitWithCollisionDeathDiesWhenThePlayerUnitWalksIntoIt()
+    {
+        Unit player = StartGame();
+        Unit trap = UnitManager.GetInstance().GetUnit("Trap");
+        bool died = false;
+        trap.AddUnitEventCallback(UnitEvent.Death, () => died = true);
+        Engine.Run(60);
+        Assert.False(died);
+
+        Input.SetKey(KeyCode.D, true);
+        Engine.Run(60);
+        Assert.True(died);
+        Assert.False(player.IsDeath());
+    }
+
+    [Fact]
+    public void SkillOnStartRunsAfterEveryUnitOfTheLevelExists()
+    {
+        StartGame();
+        Engine.Run(2);
+        // PortalA's OnStart marks PortalB; PortalB's OnStart takes the portal that marked it as its own target.
+        Unit b = UnitManager.GetInstance().GetUnit("PortalB");
+        Assert.Equal("PortalA", ((SK_LevelPortal)b.GetSkill(typeof(SK_LevelPortal))).target.ID);
+    }
+}

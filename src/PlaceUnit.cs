@@ -68,6 +68,7 @@ public class PlaceUnit : MonoBehaviour
         {
             return;
         }
+        ud.ReSprtie();
         ud.SetSpriteRenderer(sr);
         sr.sortingOrder = ud.sortingOrder;
     }

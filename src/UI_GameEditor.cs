@@ -92,9 +92,13 @@ public class UI_GameEditor : MonoBehaviour
         {
             GameData.SetInstance(GameEditor.GameFileToGameData(GameEditor.loadFilePath));
             GameEditor.loadFilePath = null;
+            // A game read anew has no view of the editor left to go back to.
+            GameEditor.ed = new GameEditor.EditorData();
         }
         if (GameData.GetInstance() == null)
         {
+            // The place panel lists the game's units: it waits for the game.
+            placeObjectPanel.gameObject.SetActive(false);
             UI_GameFielSelectPanel.Create(OnSelectGameFile).LoadEditorKey();
             return;
         }
@@ -144,6 +148,7 @@ public class UI_GameEditor : MonoBehaviour
         GameEditor.useLevelId = null;
         GameEditor.usePos = Data.NullVector2;
 
+        placeObjectPanel.gameObject.SetActive(true);
         if (GameEditor.E_OnLoadGameEnd != null)
         {
             GameEditor.E_OnLoadGameEnd();

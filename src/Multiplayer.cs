@@ -299,7 +299,8 @@ public class Multiplayer : MonoBehaviour
 			var gri = nci.GetData<GameRoomInfo>();
 			if (gri != null)
 			{
-				gri.players = new UserInfo[] { User.GetUserInfo() };
+				if (gri.players == null)
+					gri.players = new UserInfo[] { User.GetUserInfo() };
 				CreateLog("<color=yellow>创建房间成功</color>");
 				AddGameRoomInfo(gri);
 			}

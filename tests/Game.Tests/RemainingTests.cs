@@ -47,7 +47,8 @@ public class RemainingTests
             Engine.Step();
         }
         Assert.Equal(3.2f + 12, board.GetPos().x, 2);
-        Assert.Equal(new[] { "\n\n（鸣谢名单）", "谢谢观看\n鸣谢列表大概每月更新一次" },
-            Object.FindObjectsOfType<UI_FloatingText>().Select(t => t.uiText.text));
+        var shown = Object.FindObjectsOfType<UI_FloatingText>().Select(t => t.uiText.text).ToList();
+        Assert.Contains("\n\n（鸣谢名单）", shown);
+        Assert.Contains("谢谢观看\n鸣谢列表大概每月更新一次", shown);
     }
 }

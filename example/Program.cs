@@ -14,8 +14,11 @@ using UnityEngine.UI;
 ///   down KEY | up KEY | press KEY [N]  key down, key up, or held for N frames (default 1); KEY is a Unity KeyCode name
 ///   mouse X Y                          move the mouse (screen pixels)
 ///   click NAME-OR-TEXT                 pointer down, up and click on an object found by its name (or "Parent/Name") or its shown text
+///   hold NAME-OR-TEXT                  pointer enter and down on that object (a finger that stays; it follows "mouse")
+///   release NAME-OR-TEXT               pointer up and exit of the finger held there
 ///   type NAME-OR-TEXT = TEXT           type TEXT into an input field found by its name or its shown text
 ///   choose NAME-OR-TEXT = N            choose option N of a dropdown found by its name or its shown text
+///   slide NAME-OR-TEXT = V             set a slider found by its name or its shown text to V
 ///   print                              print the screen
 /// At the end of the script the program quits as Unity would (OnApplicationQuit).
 /// </summary>
@@ -24,6 +27,7 @@ public static class Program
     public static int Main(string[] args)
     {
         TextReader script = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+        if (Environment.GetEnvironmentVariable("GAME_PLATFORM") == "Phone") Data.GamePlatform = GamePlatform.Phone;
         Scene.LoadScene("MainMenu", 0);
         Engine.Step();
         string line;
@@ -62,9 +66,24 @@ public static class Program
             case "mouse":
                 string[] m = rest.Split(' ');
                 Input.SetMousePosition(new Vector3(float.Parse(m[0]), float.Parse(m[1])));
+                foreach (var f in held.Values) f.position = Input.mousePosition;
                 Engine.Step();
                 break;
             case "click": Click(Find(rest)); break;
+            case "hold":
+                var on = Find(rest);
+                held[on] = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+                ExecuteEvents.ExecuteHierarchy(on, held[on], ExecuteEvents.pointerEnterHandler);
+                ExecuteEvents.ExecuteHierarchy(on, held[on], ExecuteEvents.pointerDownHandler);
+                Engine.Step();
+                break;
+            case "release":
+                var off = Find(rest);
+                if (!held.Remove(off, out var finger)) throw new Exception("no finger held there");
+                ExecuteEvents.ExecuteHierarchy(off, finger, ExecuteEvents.pointerUpHandler);
+                ExecuteEvents.ExecuteHierarchy(off, finger, ExecuteEvents.pointerExitHandler);
+                Engine.Step();
+                break;
             case "type":
                 int eq = rest.IndexOf('=');
                 var field = Find(rest.Substring(0, eq).Trim()).GetComponentInParent<InputField>()
@@ -78,10 +97,18 @@ public static class Program
                 dd.value = int.Parse(rest.Substring(rest.IndexOf('=') + 1));
                 Engine.Step();
                 break;
+            case "slide":
+                var sl = Find(rest.Substring(0, rest.IndexOf('=')).Trim()).GetComponentInParent<Slider>() ?? throw new Exception("no slider there");
+                sl.value = float.Parse(rest.Substring(rest.IndexOf('=') + 1));
+                Engine.Step();
+                break;
             case "print": Print(); break;
             default: throw new Exception("unknown command " + w[0]);
         }
     }
+
+    /// <summary>The fingers held down by "hold", by the object they went down on.</summary>
+    static readonly Dictionary<GameObject, PointerEventData> held = new Dictionary<GameObject, PointerEventData>();
 
     static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 
@@ -112,7 +139,7 @@ public static class Program
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-    /// <summary>Every active Text with its path (buttons marked), then every active unit and recording's ghost with its position,
+    /// <summary>Every active Text with its path (buttons marked), then every active unit, on-screen key and recording's ghost with its position,
     /// and in the editor every placed unit (its picture) and the mini map's camera and view frame.</summary>
     static void Print()
     {
@@ -128,6 +155,8 @@ public static class Program
             Vector3 p = u.transform.position;
             Console.WriteLine($"unit {u.name} ({p.x:F2}, {p.y:F2})");
         }
+        foreach (var k in UnityEngine.Object.FindObjectsOfType<UI_VirtualKey>())
+            Console.WriteLine($"on-screen key {k.name} {k.kc} ({k.transform.position.x:F0}, {k.transform.position.y:F0})");
         foreach (var g in UnityEngine.Object.FindObjectsOfType<UnitPlayback>())
             Console.WriteLine($"ghost {g.name} ({g.transform.position.x:F2}, {g.transform.position.y:F2})");
         foreach (var pu in UnityEngine.Object.FindObjectsOfType<PlaceUnit>())

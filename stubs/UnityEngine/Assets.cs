@@ -243,6 +243,8 @@ namespace UnityEngine
         {
             this.url = url;
             var path = url.StartsWith("file://") ? url.Substring(7) : url;
+            // A phone's package URL, "jar:file://<dataPath>!/assets/...": the package's assets are what the build puts in StreamingAssets.
+            if (url.StartsWith("jar:file://")) path = url.Substring(11).Replace("!/assets/", "/StreamingAssets/");
             try { bytes = File.ReadAllBytes(path); }
             catch (Exception e) { error = e.Message; bytes = new byte[0]; }
         }

@@ -1262,9 +1262,8 @@ public class Game : MonoBehaviour
                 }
             }
         }
-        // The restart flags are consumed here so the next start is normal.
+        // The restart flag is consumed here so the next start is normal.
         gli.isRestart = false;
-        gli.clearGameArchiveData = false;
         gd.isClearance = false;
         isUseCoder = gd.Gad.isUseCoder;
         isUseItem = gd.Gad.isUseItem;

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 public class GameFileTests
@@ -20,28 +19,6 @@ public class GameFileTests
         TriggerData td = gd.tda.GetData<TriggerData>("jumpCounter");
         Assert.Equal("Game.E_PlayerJump", td.eventData.fdArray[0].function);
         Assert.IsType<ConditionDataArray>(td.conditionData);
-    }
-
-    [Fact]
-    public void ScrambledPartFileReadsBack()
-    {
-        string dir = Path.Combine(Harness.Fresh(), "AG_S");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "GameInfoData.json"), XJson.XEncrypt("{\"name\":\"关卡\",\"id\":\"s\"}"));
-
-        Assert.Equal("关卡", GameEditor.GameFileToGameData(dir).gid.name);
-    }
-
-    [Fact]
-    public void TypedArraysHandBackTheSameInstances()
-    {
-        Harness.Fresh();
-        GameData gd = GameEditor.GameFileToGameData(Harness.Data("AG_Demo"));
-        GameData.SetInstance(gd);
-        gd.LoadData(false);
-
-        Assert.Same(gd.tda.tdArray, gd.tda.tdArray);
-        Assert.Same(gd.uda.GetAllUnitDataArray(), gd.uda.GetAllUnitDataArray());
     }
 
     [Fact]

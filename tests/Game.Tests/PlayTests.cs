@@ -188,7 +188,12 @@ public class PlayTests
         Start("AG_PlaySave");
         Press(KeyCode.D, 78, 20);
         Press(KeyCode.O);
-        Unit p = QuitAndStartAgain("AG_PlayDeath");
+        Engine.Quit(); // the next start of the program
+        Engine.Reset();
+        PlayerPrefs.Reload();
+        Scene.LoadScene("MainMenu", 0);
+        Engine.Run(5);
+        Unit p = Start("AG_PlayDeath");
         Assert.Equal(4.16f, p.GetXPos(), 2);
         p = QuitAndStartAgain("AG_PlaySave");
         Assert.Equal(5.44f, p.GetXPos(), 2);

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -155,6 +156,27 @@ public class SettingsTests
             UI_Menu.Instance.Close();
             Run(40);
             Assert.False(UI_VirtualKeyManager.Instance.setPanel.activeSelf);
+        }
+        finally
+        {
+            Data.GamePlatform = GamePlatform.PC;
+        }
+    }
+
+    [Fact]
+    public void OnAPhoneTheMenuUnpacksTheBundledLevelsFromThePackage()
+    {
+        Harness.Fresh();
+        typeof(UI_MainMenu).GetField("loadGameFileEnd", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        Data.GamePlatform = GamePlatform.Phone;
+        try
+        {
+            Scene.LoadScene("MainMenu");
+            Run(5);
+            Click("CPButton");
+            Run(60);
+            Assert.Equal("CP", GameData.GetInstance().gid.id);
+            Assert.NotNull(Unit.GetPlayerUnit());
         }
         finally
         {

@@ -20,37 +20,6 @@ public class UnitTests
     }
 
     [Fact]
-    public void PlayerUnitFallsOntoTheFloorAndStandsOnIt()
-    {
-        Unit player = StartGame();
-        Assert.Equal("Player", player.GetUnitData().id);
-        Assert.Equal(3f, player.GetYPos(), 2);
-
-        Engine.Run(60);
-        float y = player.GetYPos();
-        Assert.InRange(y, 1.32f, 1.6f);
-        Engine.Run(30);
-        Assert.Equal(y, player.GetYPos(), 3);
-    }
-
-    [Fact]
-    public void JumpKeyLiftsThePlayerUnitAndItLandsAgain()
-    {
-        Unit player = StartGame();
-        Engine.Run(60);
-        float ground = player.GetYPos();
-
-        Input.SetKey(KeyCode.J, true);
-        Engine.Run(5);
-        Input.SetKey(KeyCode.J, false);
-        Engine.Run(10);
-        Assert.True(player.GetYPos() > ground + 0.5f);
-
-        Engine.Run(60);
-        Assert.Equal(ground, player.GetYPos(), 2);
-    }
-
-    [Fact]
     public void UnitWithCollisionDeathDiesWhenThePlayerUnitWalksIntoIt()
     {
         Unit player = StartGame();

@@ -97,7 +97,7 @@ namespace UnityEngine
         public Vector2 position
         {
             get => transform.position;
-            set => transform.position = new Vector3(value.x, value.y, transform.position.z);
+            set { transform.position = new Vector3(value.x, value.y, transform.position.z); hasLastEnd = false; }
         }
 
         [NonSerialized] Vector2 force, target, lastEnd;
@@ -276,8 +276,8 @@ namespace UnityEngine
         internal override Vector2 ScaledSize(Vector3 s) { var e = Extent(); return Scale(e.max - e.min, s); }
     }
 
-    /// <summary>Makes a collider with usedByEffector one-way: solid only for contacts whose normal lies within
-    /// surfaceArc of its up (the transform's rotation plus rotationalOffset).</summary>
+    /// <summary>Makes a collider with usedByEffector one-way: solid to dynamic bodies only for contacts whose normal
+    /// lies within surfaceArc of its up (the transform's rotation plus rotationalOffset).</summary>
     public class PlatformEffector2D : Behaviour
     {
         public bool useOneWay { get; set; } = true;
@@ -387,11 +387,13 @@ namespace UnityEngine
             var gone = pairs.Where(p => ReferenceEquals(p.a, c) || ReferenceEquals(p.b, c)).ToList();
             foreach (var p in gone) { pairs.Remove(p); pairMap.Remove(p.key); }
             detaching = true;
-            try { foreach (var p in gone) if (p.announced) Announce(p, "Exit"); }
+            try { foreach (var p in gone) if (p.announced && !ReferenceEquals(p, entering)) Announce(p, "Exit"); }
             finally { detaching = false; }
         }
 
         static bool detaching;
+        /// <summary>The pair whose Enter or Stay is being sent: both bodies get it, then Exit if a handler ended it.</summary>
+        static Pair entering;
 
         static RigidbodyType2D TypeOf(Collider2D c) => c.body != null ? c.body.bodyType : RigidbodyType2D.Static;
 
@@ -533,7 +535,7 @@ namespace UnityEngine
                         if (passing.ContainsKey(p.key)) continue;
                         var ea = OneWay(a);
                         var eb = OneWay(b);
-                        if ((eb != null && !eb.Allows(p.normal)) || (ea != null && !ea.Allows(-p.normal))) continue;
+                        if ((eb != null && TypeOf(a) == RigidbodyType2D.Dynamic && !eb.Allows(p.normal)) || (ea != null && TypeOf(b) == RigidbodyType2D.Dynamic && !ea.Allows(-p.normal))) continue;
                     }
                     found.Add(p);
                 }
@@ -569,9 +571,12 @@ namespace UnityEngine
             bool exit = phase == "Exit";
             string message = (p.trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
             if (!exit && !Current(p)) return;
+            if (!exit) entering = p;
             Notify(p.a, message, p.trigger ? p.b : (object)Collide(p.b, p.point, p.normal, exit));
-            if (!exit && !Current(p)) return;
             Notify(p.b, message, p.trigger ? p.a : (object)Collide(p.a, p.point, -p.normal, exit));
+            if (exit) return;
+            entering = null;
+            if (!Current(p)) { detaching = true; try { Announce(p, "Exit"); } finally { detaching = false; } }
         }
 
         static Collision2D Collide(Collider2D other, Vector2 point, Vector2 normal, bool exit) => new Collision2D

@@ -170,6 +170,31 @@ public class MechanicsTests
     }
 
     [Fact]
+    public void ContactsReachBothBodiesPassOneWayOnlyFromBelowAndTeleportsGiveNoVelocity()
+    {
+        Unit player = Start("AG_MechContact");
+        // The pistol's bullet hits the monster, whose handler kills the bullet first: the bullet still gets the
+        // contact, and its damage kills the monster.
+        player.AddSkill(typeof(SK_BulletLaunch)).Run();
+        Engine.Run(60);
+        Assert.Null(U("mon"));
+
+        // Jumped through from below, the player lands on the moving platform; it sinks and stops on the floor.
+        player.SetPosAndClearForce(new Vector2(12.74f, 0.79f));
+        Engine.Run(5);
+        Press(KeyCode.J, 15);
+        Engine.Run(60);
+        Assert.Equal(0.88f, U("mplat").GetYPos(), 2);
+        Assert.Equal(1.29f, player.GetYPos(), 2);
+
+        // The falling block is put back up under the player, who stays on it.
+        player.SetPosAndClearForce(new Vector2(17.54f, 1.7f));
+        Engine.Run(70);
+        Assert.True(U("fall").GetYPos() > 1.1f);
+        Assert.Equal(0.47f, player.GetYPos() - U("fall").GetYPos(), 2);
+    }
+
+    [Fact]
     public void TargetTypeQueriesMatchAnyTypeAllTermsOrNone()
     {
         Assert.True(TargetTypeManager.Detection("Obstacle,U", "Player,Obstacle"));

@@ -57,7 +57,8 @@ public static class GameEditor
     /// <summary>
     /// Reads a whole game from its folder (path, or path/AG_name): every part present in the file, and a new one
     /// for each part missing, except GameInfoData (no game without it: null) and ExtendedGameInfoData (stays
-    /// null). gid's path is set as given (GetFileFullPath() is the game folder).
+    /// null). gid's path is the folder that holds the game and its name the game folder (GetFileFullPath() is the
+    /// game folder).
     /// </summary>
     public static GameData GameFileToGameData(string path, string name = null)
     {
@@ -96,8 +97,8 @@ public static class GameEditor
 
     /// <summary>
     /// Reads one part (the file "&lt;class name of T&gt;.json") of the game in path, or path/AG_name; default when
-    /// the game or the part is missing. A GameInfoData gets its path set as given: SetFilePath(path),
-    /// SetFileName(name).
+    /// the game or the part is missing. A GameInfoData gets the folder that holds the game as its path and the
+    /// game folder as its name.
     /// </summary>
     public static T GameFileToData<T>(string path, string name = null)
     {
@@ -106,8 +107,8 @@ public static class GameEditor
         if (t is GameInfoData)
         {
             GameInfoData gid = (GameInfoData)(object)t;
-            gid.SetFilePath(path);
-            gid.SetFileName(name);
+            gid.SetFilePath(name == null ? Path.GetDirectoryName(dir.TrimEnd('/')) : path);
+            gid.SetFileName(name ?? IO.GetPathLastName(dir));
         }
         else if (t is ExtendedGameInfoData)
         {

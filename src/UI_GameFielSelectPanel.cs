@@ -2508,7 +2508,6 @@ public class UI_GameFielSelectPanel : MonoBehaviour
             var egid = GameEditor.GameFileToData<ExtendedGameInfoData>(gid.LocalPath);
             GameAttributeData gad_ = GameEditor.GameFileToData<GameAttributeData>(gid.LocalPath);
             lgid.SetServerFullPath(gid.GetFileFullPath());
-            lgid.SetFilePath(gid.LocalPath);
             lgid.IsLocatedOnTheServer = true;
             lgid.LocalPath = gid.LocalPath;
             OnSelectGameFile(lgid, egid, gad_);

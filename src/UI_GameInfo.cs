@@ -89,7 +89,7 @@ public class UI_GameInfo : UI_Root
 			if(egid!=null)
 				Set(egid);
 			GetInstance().gameObject.SetActive(true);
-			GetInstance().gamePath = gid.GetFilePath();
+			GetInstance().gamePath = gid.GetFileFullPath();
 			XTween.CreateUIScale(GetInstance().gameObject,0.5f);//动画
 		}
 	}

@@ -136,6 +136,30 @@ public class BrowserTests
     }
 
     [Fact]
+    public void AHubStartedFromTheBrowserFindsTheLevelBesideItThroughItsGate()
+    {
+        Harness.Fresh();
+        Copy("AG_BrowseHub", Data.GameFilePath + "/官方/合集/AG_BrowseHub");
+        Copy("AG_BrowseSub", Data.GameFilePath + "/官方/合集/AG_BrowseSub");
+        UI_MainMenu mm = Menu();
+        UI_GameFielSelectPanel gfsp = OldBrowser(mm);
+        gfsp.LoadLocal(Data.GameFilePath + "/官方/合集");
+        Row(gfsp, "浏览大厅").OnClick();
+        gfsp.OnClickSelectButton();
+        mm.gh.StartGame();
+        Engine.Run(60);
+
+        Input.SetKey(KeyCode.D, true);             // to the gate, then in
+        Engine.Run(38);
+        Input.SetKey(KeyCode.D, false);
+        Input.SetKey(KeyCode.O, true);
+        Engine.Step();
+        Input.SetKey(KeyCode.O, false);
+        Engine.Run(3);
+        Assert.Equal("browseSub", GameData.GetInstance().gid.id);
+    }
+
+    [Fact]
     public void LevelInfoContinuesFromTheArchiveAndRestartClearsIt()
     {
         Harness.Fresh();

@@ -34,6 +34,7 @@ public class AnimationDataArray : DataArray
         AddObject("IW_Cherry_W", "樱桃(白)", 2, 0.4f);
         AddObject("JumpRegion", "跳跃区域", 2, 0.4f);
         AddObject("Silt", "流沙", 2, 0.6f);
+        AddObject("Brick_Danger", "危险砖块", 4, 0.75f);
     }
 
     public AnimationData GetAnimationData(string id)

@@ -108,6 +108,14 @@ public class PlayTests
     }
 
     [Fact]
+    public void ACrumblingBrickPlaysItsBuiltInAnimationWhenTouched()
+    {
+        Unit p = Play("AG_PlayBrick");
+        Press(KeyCode.D, 20);                      // onto the brick at the end of the floor
+        Assert.Equal("Brick_Danger", UnitManager.GetInstance().GetUnit("danger").GetUnitAnimation().id);
+    }
+
+    [Fact]
     public void LandingGivesTheJumpsBack()
     {
         Unit p = Play("AG_PlayControls");

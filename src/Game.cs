@@ -669,9 +669,11 @@ public class Game : MonoBehaviour
         {
             cu.SetUnitAnimation(gd.ada.GetAnimationData("Player2"));
         }
-        // The skin chosen in the main menu dresses the main player (none chosen: the level's own).
+        // The skin chosen in the main menu dresses the main player when the skin panel lets it be applied (a hidden
+        // skin activated; one locked by a condition or an achievement level unlocked); else the level's own.
         GameSkinManager.GameSkin skin = GameSkinManager.GetInstance().GetCurrentGameSkin();
-        if (player.IsMainPlayer() && skin != null && skin.ad != null)
+        if (player.IsMainPlayer() && skin != null && skin.ad != null && (!skin.isHide || skin.isActivate)
+            && (skin.uc != null ? skin.uc() : skin.al <= 0 || AchievementSystem.GetInstance().GetLevel() >= skin.al))
         {
             cu.SetUnitAnimation(skin.ad);
             if (skin.color != default(Color)) cu.SetColor(skin.color);

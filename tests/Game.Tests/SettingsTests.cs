@@ -179,6 +179,18 @@ public class SettingsTests
     }
 
     [Fact]
+    public void ASavedSkinStillLockedLeavesTheLevelsOwnLook()
+    {
+        foreach (string skin in new[] { "小机器人", "线条Kid" }) // hidden and not activated; locked below Lv 1
+        {
+            Harness.Fresh();
+            PlayerPrefs.SetString("[GSD]", "{\"name\":\"" + skin + "\"}");
+            StartLevel(Harness.Data("AG_SetKeys"));
+            Assert.Equal("Player", Unit.GetPlayerUnit().GetUnitAnimation().id);
+        }
+    }
+
+    [Fact]
     public void AFirstDeathInAnOfficialLevelUnlocksItsAchievementOnce()
     {
         string home = Harness.Fresh();

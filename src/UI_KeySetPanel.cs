@@ -253,17 +253,27 @@ public class UI_KeySetPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts the edited layouts into KeyManager and saves them.
+    /// Puts the edited layouts into KeyManager and saves them. The players hold KeyManager's layouts by index,
+    /// so each layout there takes the edited keys in place and is in force at once.
     /// </summary>
     public void Save()
     {
         waitSlot = -1;
         List<Key> list = KeyManager.GetInstance().list;
-        list.Clear();
         for (int i = 0; i < keyList.Count; i++)
         {
-            list.Add(CopyKey(keyList[i]));
+            Key key = CopyKey(keyList[i]);
+            if (i < list.Count)
+            {
+                list[i].kcaArray = key.kcaArray;
+                list[i].Name = key.Name;
+            }
+            else
+            {
+                list.Add(key);
+            }
         }
+        list.RemoveRange(keyList.Count, list.Count - keyList.Count);
         KeyManager.Save();
         isEdit = false;
         SetInfo("保存成功");

@@ -111,6 +111,32 @@ public class SettingsTests
     }
 
     [Fact]
+    public void AKeySavedFromThePauseMenuIsInForceInTheRunningLevel()
+    {
+        Harness.Fresh();
+        StartLevel(Harness.Data("AG_SetKeys"));
+        Press(KeyCode.Escape);
+        Click("SetButton");
+        Click("KeySetButton");
+        Click("A");
+        Press(KeyCode.Q);
+        Click("SaveButton");
+        try
+        {
+            Click("关闭");
+            Click("返回");
+            Click("继续游戏");
+            Run(40);
+            Assert.Equal(0, HoldAndMove(KeyCode.A, Unit.GetPlayerUnit()));
+            Assert.True(HoldAndMove(KeyCode.Q, Unit.GetPlayerUnit()) < -1);
+        }
+        finally
+        {
+            KeyManager.GetInstance().list[0].kcaArray[2] = new KeyCodeArray(KeyCode.A);
+        }
+    }
+
+    [Fact]
     public void OnAPhoneTheLaidOutKeysPlayAndATouchReachesTheUnit()
     {
         Harness.Fresh();

@@ -112,6 +112,32 @@ public class SettingsTests
     }
 
     [Fact]
+    public void AKeySavedFromThePauseMenuIsInForceInTheRunningLevel()
+    {
+        Harness.Fresh();
+        StartLevel(Harness.Data("AG_SetKeys"));
+        Press(KeyCode.Escape);
+        Click("SetButton");
+        Click("KeySetButton");
+        Click("A");
+        Press(KeyCode.Q);
+        Click("SaveButton");
+        try
+        {
+            Click("关闭");
+            Click("返回");
+            Click("继续游戏");
+            Run(40);
+            Assert.Equal(0, HoldAndMove(KeyCode.A, Unit.GetPlayerUnit()));
+            Assert.True(HoldAndMove(KeyCode.Q, Unit.GetPlayerUnit()) < -1);
+        }
+        finally
+        {
+            KeyManager.GetInstance().list[0].kcaArray[2] = new KeyCodeArray(KeyCode.A);
+        }
+    }
+
+    [Fact]
     public void OnAPhoneTheLaidOutKeysPlayAndATouchReachesTheUnit()
     {
         Harness.Fresh();
@@ -198,6 +224,18 @@ public class SettingsTests
 
         StartLevel(Harness.Data("AG_SetKeys"));
         Assert.Equal("Player_Kid", Unit.GetPlayerUnit().GetUnitAnimation().id);
+    }
+
+    [Fact]
+    public void ASavedSkinStillLockedLeavesTheLevelsOwnLook()
+    {
+        foreach (string skin in new[] { "小机器人", "线条Kid" }) // hidden and not activated; locked below Lv 1
+        {
+            Harness.Fresh();
+            PlayerPrefs.SetString("[GSD]", "{\"name\":\"" + skin + "\"}");
+            StartLevel(Harness.Data("AG_SetKeys"));
+            Assert.Equal("Player", Unit.GetPlayerUnit().GetUnitAnimation().id);
+        }
     }
 
     [Fact]

@@ -7,8 +7,12 @@ using UnityEngine;
 /// with the scene; a one-shot timer is destroyed as soon as it has run, so `if (timer)` and
 /// `timer == null` tell whether it is still waiting.
 /// </summary>
+[FunctionClassInfo(Name = "计时器")]
 public class Timer : MonoBehaviour
 {
+    [FunctionInfo(Name = "最后创建的计时器")]
+    public static Timer lastCreatedTimer;
+
     /// <summary>
     /// 计时结束时运行
     /// </summary>
@@ -70,6 +74,19 @@ public class Timer : MonoBehaviour
         timer.time = time;
         timer.time_ = time;
         timer.Callback += callback;
+        return timer;
+    }
+
+    /// <summary>
+    /// 创建计时器（触发器）：time秒的计时器，标题为label
+    /// </summary>
+    [FunctionInfo(Name = "创建计时器", Text = "创建一个·秒的计时器(循环:·)，标题为·")]
+    public static Timer Create(float time, bool isLoop, string label)
+    {
+        Timer timer = Create(null, time);
+        timer.isLoop = isLoop;
+        timer.label = label;
+        lastCreatedTimer = timer;
         return timer;
     }
 

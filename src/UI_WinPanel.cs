@@ -162,6 +162,12 @@ public class UI_WinPanel : MonoBehaviour {
         sdp = UI_ServerDownPanel.Create(id, ngi.gamePath, OnDownEnd);
       } else {
         isNextLevelStart = true;
+        GameArchiveArrayData gaa = GameArchiveArray.Load(gd);
+        if (gaa == null) {
+          gaa = GameArchiveArrayData.Create();
+        }
+        gd.gameArchiveDataArray = gaa;
+        gd.gameArchiveIndex = 0;
         GameWorld.SaveClearanceData(GameData.GetInstance(), ngi);
         GameData.SetInstance_NextGame(gd);
         // The flag is saved before the scene load and written back after it.

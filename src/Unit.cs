@@ -997,7 +997,7 @@ public class Unit : MonoBehaviour
             TriggerData[] tds = tdList.ToArray();
             for (int i = 0; i < tds.Length; i++)
             {
-                if (tds[i] != null && !tds[i].isClose)
+                if (tds[i] != null && tds[i].IsOpen())
                 {
                     triggerUnit = this;
                     tds[i].Run();

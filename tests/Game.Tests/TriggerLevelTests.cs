@@ -136,4 +136,18 @@ public class TriggerLevelTests
         Assert.Empty(At("Wall5"));
         Assert.Equal(6, At("Wall6").Length);
     }
+
+    [Fact]
+    public void ASavedClosedTriggerOpenedLaterRunsOnUnitEvents()
+    {
+        Play("AG_TrigLate");
+        Press(KeyCode.J, 10);
+        Engine.Run(60);
+        Assert.Empty(At("Wall8"));
+
+        Press(KeyCode.K); // TriggerData.Open: the landing after the jump runs it
+        Press(KeyCode.J, 10);
+        Engine.Run(60);
+        Assert.Equal(new[] { "11,8" }, At("Wall8"));
+    }
 }

@@ -150,4 +150,14 @@ public class TriggerLevelTests
         Engine.Run(60);
         Assert.Equal(new[] { "11,8" }, At("Wall8"));
     }
+
+    [Fact]
+    public void ATriggersTitledTimerCountsDownInItsWindowAndTheWindowGoesWhenItEnds()
+    {
+        Play("AG_TrigTimer");
+        UI_TimerWindow tw = Object.FindObjectOfType<UI_TimerWindow>();
+        Assert.Equal(("逃离倒计时", "9"), (tw.label.text, tw.time.text));
+        Engine.Run(600);
+        Assert.Null(Object.FindObjectOfType<UI_TimerWindow>());
+    }
 }

@@ -292,6 +292,28 @@ public class PlayTests
     }
 
     [Fact]
+    public void ALevelReachedByNextKeepsItsArchiveAndItsGateResumesAtTheSavePoint()
+    {
+        Setup("官方", "AG_NextWorld", "AG_PlayWinA", "AG_PlaySave");
+        GameWorld.ToGameWorld(Path.Combine(files, "官方"), "AG_NextWorld", GameLoadInfo.GameLoadMode.Game);
+        Engine.Run(60);
+        Press(KeyCode.D, 52, 10);
+        Press(KeyCode.O, 1, 60); // gate A
+        Press(KeyCode.D, 60, 10);
+        Click("NextButton"); // PlaySave: save at its save point, back to the world
+        Engine.Run(60);
+        Press(KeyCode.D, 78, 20);
+        Press(KeyCode.O);
+        Press(KeyCode.Escape);
+        Click("ReturnButton");
+        Engine.Run(60);
+
+        Press(KeyCode.O, 1, 60); // gate B, where the world put the player
+        Assert.Equal("PlaySave", GameData.GetInstance().gid.name);
+        Assert.Equal(5.44f, Unit.GetPlayerUnit().GetXPos(), 2);
+    }
+
+    [Fact]
     public void AWorldKeepsTheFastestTimeOfALevel()
     {
         Harness.Fresh();

@@ -314,6 +314,31 @@ public class PlayTests
     }
 
     [Fact]
+    public void ClearingTheBundledGateLevelThroughTheWorldUnlocksItsClearAchievement()
+    {
+        Harness.Fresh();
+        GlobalArchive.AchievementData.GetInstance().aiDic.Clear();
+        typeof(UI_MainMenu).GetField("loadGameFileEnd", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        Scene.LoadScene("MainMenu", 0);
+        Engine.Step();
+        Click("WorldButton"); // 官方关卡: unpacks the bundled levels; the world is the first
+        Engine.Run(60);
+        Object.FindObjectsOfType<UI_GameInfoBox>()[0].GetComponent<Button>().onClick.Invoke();
+        Engine.Run(60);
+        Press(KeyCode.D, 52, 10);
+        Press(KeyCode.O, 1, 60); // the gate into AG_W1: jump its spike, reach its exit
+        Input.SetKey(KeyCode.D, true);
+        Engine.Run(20);
+        Input.SetKey(KeyCode.J, true);
+        Engine.Run(30);
+        Input.SetKey(KeyCode.J, false);
+        Press(KeyCode.D, 60);
+
+        Assert.NotNull(GameObject.Find("UI_WinPanel"));
+        Assert.True(GlobalArchive.AchievementData.GetInstance().GetAchievementInfo("End").isUnlock);
+    }
+
+    [Fact]
     public void AWorldKeepsTheFastestTimeOfALevel()
     {
         Harness.Fresh();

@@ -334,8 +334,10 @@ public class PlayTests
         Input.SetKey(KeyCode.J, false);
         Press(KeyCode.D, 60);
 
-        Assert.NotNull(GameObject.Find("UI_WinPanel"));
         Assert.True(GlobalArchive.AchievementData.GetInstance().GetAchievementInfo("End").isUnlock);
+        Click("ReturnButton"); // back in the world, which keeps the clearance under that id
+        Engine.Run(60);
+        Assert.Equal(6, GameArchive.Load(GameData.GetInstance()).GetClearanceData("2f1f9b16-99f0-4078-89ee-8ca846615834").star);
     }
 
     [Fact]

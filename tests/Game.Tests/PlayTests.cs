@@ -305,6 +305,55 @@ public class PlayTests
     }
 
     [Fact]
+    public void ALevelReachedByNextKeepsItsArchiveAndItsGateResumesAtTheSavePoint()
+    {
+        Setup("官方", "AG_NextWorld", "AG_PlayWinA", "AG_PlaySave");
+        GameWorld.ToGameWorld(Path.Combine(files, "官方"), "AG_NextWorld", GameLoadInfo.GameLoadMode.Game);
+        Engine.Run(60);
+        Press(KeyCode.D, 52, 10);
+        Press(KeyCode.O, 1, 60); // gate A
+        Press(KeyCode.D, 60, 10);
+        Click("NextButton"); // PlaySave: save at its save point, back to the world
+        Engine.Run(60);
+        Press(KeyCode.D, 78, 20);
+        Press(KeyCode.O);
+        Press(KeyCode.Escape);
+        Click("ReturnButton");
+        Engine.Run(60);
+
+        Press(KeyCode.O, 1, 60); // gate B, where the world put the player
+        Assert.Equal("PlaySave", GameData.GetInstance().gid.name);
+        Assert.Equal(5.44f, Unit.GetPlayerUnit().GetXPos(), 2);
+    }
+
+    [Fact]
+    public void ClearingTheBundledGateLevelThroughTheWorldUnlocksItsClearAchievement()
+    {
+        Harness.Fresh();
+        GlobalArchive.AchievementData.GetInstance().aiDic.Clear();
+        typeof(UI_MainMenu).GetField("loadGameFileEnd", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        Scene.LoadScene("MainMenu", 0);
+        Engine.Step();
+        Click("WorldButton"); // 官方关卡: unpacks the bundled levels; the world is the first
+        Engine.Run(60);
+        Object.FindObjectsOfType<UI_GameInfoBox>()[0].GetComponent<Button>().onClick.Invoke();
+        Engine.Run(60);
+        Press(KeyCode.D, 52, 10);
+        Press(KeyCode.O, 1, 60); // the gate into AG_W1: jump its spike, reach its exit
+        Input.SetKey(KeyCode.D, true);
+        Engine.Run(20);
+        Input.SetKey(KeyCode.J, true);
+        Engine.Run(30);
+        Input.SetKey(KeyCode.J, false);
+        Press(KeyCode.D, 60);
+
+        Assert.True(GlobalArchive.AchievementData.GetInstance().GetAchievementInfo("End").isUnlock);
+        Click("ReturnButton"); // back in the world, which keeps the clearance under that id
+        Engine.Run(60);
+        Assert.Equal(6, GameArchive.Load(GameData.GetInstance()).GetClearanceData("2f1f9b16-99f0-4078-89ee-8ca846615834").star);
+    }
+
+    [Fact]
     public void AWorldKeepsTheFastestTimeOfALevel()
     {
         Harness.Fresh();

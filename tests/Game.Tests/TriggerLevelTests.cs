@@ -136,4 +136,28 @@ public class TriggerLevelTests
         Assert.Empty(At("Wall5"));
         Assert.Equal(6, At("Wall6").Length);
     }
+
+    [Fact]
+    public void ASavedClosedTriggerOpenedLaterRunsOnUnitEvents()
+    {
+        Play("AG_TrigLate");
+        Press(KeyCode.J, 10);
+        Engine.Run(60);
+        Assert.Empty(At("Wall8"));
+
+        Press(KeyCode.K); // TriggerData.Open: the landing after the jump runs it
+        Press(KeyCode.J, 10);
+        Engine.Run(60);
+        Assert.Equal(new[] { "11,8" }, At("Wall8"));
+    }
+
+    [Fact]
+    public void ATriggersTitledTimerCountsDownInItsWindowAndTheWindowGoesWhenItEnds()
+    {
+        Play("AG_TrigTimer");
+        UI_TimerWindow tw = Object.FindObjectOfType<UI_TimerWindow>();
+        Assert.Equal(("逃离倒计时", "9"), (tw.label.text, tw.time.text));
+        Engine.Run(600);
+        Assert.Null(Object.FindObjectOfType<UI_TimerWindow>());
+    }
 }

@@ -13,15 +13,12 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<(float at, Action action)> scheduled = new List<(float, Action)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static float fixedAccumulator;
 
         /// <summary>Called once per fixed step after FixedUpdate (2D physics).</summary>
         public static event Action<float> PhysicsStep;
-
-        internal class InvokeEntry { public MonoBehaviour target; public string method; public float at, repeat; }
 
         public static void Step()
         {
@@ -32,14 +29,11 @@ namespace UnityEngine
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.inFixedStep = true;
-                Time.fixedTime += Time.fixedDeltaTime;
                 ForEachLive("FixedUpdate");
                 try { PhysicsStep?.Invoke(Time.fixedDeltaTime); } catch (Exception e) { Debug.LogException(e); }
                 Time.inFixedStep = false;
-                ResumeCoroutines(typeof(WaitForFixedUpdate));
             }
             ForEachLive("Update");
-            RunInvokes();
             ResumeCoroutines(null);
             ForEachLive("LateUpdate");
             ResumeCoroutines(typeof(WaitForEndOfFrame));
@@ -62,7 +56,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var g in GameObject.all.ToArray()) if (g && g.transform.parent == null) g.DestroyNow();
-            GameObject.all.Clear(); behaviours.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear(); scheduled.Clear();
+            GameObject.all.Clear(); behaviours.Clear(); pendingDestroy.Clear(); coroutines.Clear(); scheduled.Clear();
             fixedAccumulator = 0;
             Time.ResetClock();
             Input.Clear();
@@ -101,17 +95,6 @@ namespace UnityEngine
             }
         }
 
-        static void RunInvokes()
-        {
-            foreach (var i in invokes.ToArray())
-            {
-                if (!invokes.Contains(i) || Time.time < i.at) continue;
-                if (!i.target || !i.target.gameObject.activeInHierarchy) { invokes.Remove(i); continue; }
-                if (i.repeat > 0) i.at += i.repeat; else invokes.Remove(i);
-                Send(i.target, i.method);
-            }
-        }
-
         internal static MethodInfo FindMethod(Type t, string name)
         {
             if (methods.TryGetValue((t, name), out var m)) return m;
@@ -130,23 +113,23 @@ namespace UnityEngine
             {
                 var result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
                 if (result is IEnumerator routine && name != "OnDisable" && name != "OnDestroy" && name != "OnApplicationQuit")
-                    StartCoroutine(target, routine, name);
+                    StartCoroutine(target, routine);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner, routine = routine };
             if (!owner.gameObject.activeInHierarchy) { Debug.LogError($"Coroutine couldn't be started because the game object '{owner.name}' is inactive!"); return c; }
             coroutines.Add(c);
             Advance(c);
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, string methodName)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var c in coroutines) if (c.owner == owner && (methodName == null || c.methodName == methodName)) c.stopped = true;
+            foreach (var c in coroutines) if (c.owner == owner) c.stopped = true;
         }
 
         static void Advance(Coroutine c)
@@ -159,8 +142,7 @@ namespace UnityEngine
             var y = c.routine.Current;
             c.waiting = y;
             c.lastFrame = Time.frameCount;
-            if (y is WaitForSeconds w) c.waitUntil = Time.time + w.seconds;
-            else if (y is IEnumerator nested && !(y is CustomYieldInstruction)) c.waiting = StartCoroutine(c.owner, nested, null);
+            if (y is IEnumerator nested && !(y is CustomYieldInstruction)) c.waiting = StartCoroutine(c.owner, nested);
         }
 
         static bool Ready(Coroutine c, Type phase)
@@ -169,13 +151,11 @@ namespace UnityEngine
             switch (y)
             {
                 case WaitForEndOfFrame _: return phase == typeof(WaitForEndOfFrame);
-                case WaitForFixedUpdate _: return phase == typeof(WaitForFixedUpdate);
                 default: if (phase != null) return false; break;
             }
             switch (y)
             {
                 case null: return Time.frameCount > c.lastFrame;
-                case WaitForSeconds _: return Time.time >= c.waitUntil;
                 case Coroutine inner: return inner.done || inner.stopped;
                 case CustomYieldInstruction cy: return !cy.keepWaiting;
                 case WWW www: return www.isDone;

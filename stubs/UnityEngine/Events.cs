@@ -6,17 +6,12 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     /// <summary>Listeners added in code, and persistent calls (a method by name on an object) that a view sets.</summary>
     public abstract class UnityEventBase
     {
         internal readonly List<(Object target, string method, object arg)> persistent = new List<(Object, string, object)>();
         public void AddPersistent(Object target, string method, object arg = null) => persistent.Add((target, method, arg));
-        public int GetPersistentEventCount() => persistent.Count;
-        public void RemoveAllListeners() => ClearRuntime();
-        protected abstract void ClearRuntime();
 
         protected void InvokePersistent(object arg)
         {
@@ -41,8 +36,6 @@ namespace UnityEngine.Events
     {
         event UnityAction calls;
         public void AddListener(UnityAction call) => calls += call;
-        public void RemoveListener(UnityAction call) => calls -= call;
-        protected override void ClearRuntime() => calls = null;
         public void Invoke() { InvokePersistent(null); calls?.Invoke(); }
     }
 
@@ -50,17 +43,6 @@ namespace UnityEngine.Events
     {
         event UnityAction<T0> calls;
         public void AddListener(UnityAction<T0> call) => calls += call;
-        public void RemoveListener(UnityAction<T0> call) => calls -= call;
-        protected override void ClearRuntime() => calls = null;
         public void Invoke(T0 arg0) { InvokePersistent(arg0); calls?.Invoke(arg0); }
-    }
-
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        event UnityAction<T0, T1> calls;
-        public void AddListener(UnityAction<T0, T1> call) => calls += call;
-        public void RemoveListener(UnityAction<T0, T1> call) => calls -= call;
-        protected override void ClearRuntime() => calls = null;
-        public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(arg0); calls?.Invoke(arg0, arg1); }
     }
 }

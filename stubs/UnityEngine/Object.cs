@@ -13,7 +13,6 @@ namespace UnityEngine
         string objectName;
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => instanceId;
         public override string ToString() => $"{name} ({GetType().Name})";
         public override int GetHashCode() => instanceId;
@@ -47,28 +46,13 @@ namespace UnityEngine
             if (go) go.transform.root.gameObject.dontDestroyOnLoad = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var c = (T)Clone(original, null, false);
-            ((c as GameObject) ?? (c as Component)?.gameObject).transform.position = position;
-            return c;
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            var c = (T)Clone(original, parent, false);
-            ((c as GameObject) ?? (c as Component)?.gameObject).transform.position = position;
-            return c;
-        }
-        public static Object Instantiate(Object original) => Clone(original, null, false);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
 
-        static Object Clone(Object original, Transform parent, bool worldPositionStays)
+        static Object Clone(Object original)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is GameObject go) return go.CloneTree(parent, worldPositionStays);
-            if (original is Component c) return c.gameObject.CloneTree(parent, worldPositionStays).GetComponent(c.GetType());
+            if (original is GameObject go) return go.CloneTree();
+            if (original is Component c) return c.gameObject.CloneTree().GetComponent(c.GetType());
             return original.ShallowCopy();
         }
         internal virtual Object ShallowCopy()
@@ -93,17 +77,5 @@ namespace UnityEngine
             }
             return list.ToArray();
         }
-    }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
-    /// <summary>Rotation, kept only as Euler angles (2D games turn about z).</summary>
-    public struct Quaternion
-    {
-        public Vector3 eulerAngles;
-        public static Quaternion identity => new Quaternion();
-        public static Quaternion Euler(float x, float y, float z) => new Quaternion { eulerAngles = new Vector3(x, y, z) };
-        public static Quaternion Euler(Vector3 e) => new Quaternion { eulerAngles = e };
     }
 }

@@ -15,34 +15,21 @@ namespace UnityEngine
         public static float timeScale { get => scale; set => scale = value < 0 ? 0 : value; }
         public static float unscaledDeltaTime => FrameTime;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : FrameTime * scale;
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedUnscaledDeltaTime => 0.02f;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
-        public static float fixedTime { get; internal set; }
         public static int frameCount { get; private set; }
         internal static void BeginFrame() { frameCount++; time += FrameTime * scale; unscaledTime += FrameTime; }
-        internal static void ResetClock() { frameCount = 0; time = unscaledTime = fixedTime = 0; scale = 1; fixedDeltaTime = 0.02f; }
+        internal static void ResetClock() { frameCount = 0; time = unscaledTime = 0; scale = 1; fixedDeltaTime = 0.02f; }
     }
 
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void Log(object message, Object context) => Console.WriteLine(message);
-        public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
         public static void LogWarning(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message, Object context) => Console.WriteLine(message);
         public static void LogError(object message) => Console.WriteLine(message);
-        public static void LogError(object message, Object context) => Console.WriteLine(message);
         public static void LogException(Exception e) => Console.WriteLine(e);
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 d) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c, float t = 0) { }
-        public static bool isDebugBuild => true;
     }
 
     public enum RuntimePlatform { WindowsPlayer, WindowsEditor, OSXPlayer, LinuxPlayer, Android, IPhonePlayer }
@@ -51,7 +38,6 @@ namespace UnityEngine
     {
         /// <summary>The folder the game runs from; StreamingAssets lies there.</summary>
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static string streamingAssetsPath => dataPath + "/StreamingAssets";
         /// <summary>The run's data folder: GAME_HOME, or a folder beside the program.</summary>
         public static string persistentDataPath
         {
@@ -65,18 +51,10 @@ namespace UnityEngine
         }
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string version => "1.0";
-        public static string productName => "Game";
-        public static string companyName => "";
-        public static string identifier => "";
-        public static event Action quitting;
         /// <summary>The host sees the request and ends its loop.</summary>
         public static bool quitRequested { get; private set; }
-        public static void Quit() { quitRequested = true; quitting?.Invoke(); }
+        public static void Quit() { quitRequested = true; }
         /// <summary>Opening a page is left to the user: the address is printed.</summary>
         public static void OpenURL(string url) => Console.WriteLine("[OpenURL] " + url);
     }
@@ -87,20 +65,13 @@ namespace UnityEngine
         public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-
     public static class Screen
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; }
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
-        public static float dpi => 96;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
-        public static int sleepTimeout { get; set; }
     }
 
     /// <summary>Kept in memory; written to PlayerPrefs.json in the data folder by Save() and when the program quits.</summary>
@@ -121,10 +92,8 @@ namespace UnityEngine
         public static void Reload() => values = null;
         static void Set(string key, object v) => Values[key] = v;
         public static void SetString(string key, string v) => Set(key, v);
-        public static void SetInt(string key, int v) => Set(key, (long)v);
         public static void SetFloat(string key, float v) => Set(key, (double)v);
         public static string GetString(string key, string def = "") => Values.TryGetValue(key, out var v) && v is string s ? s : def;
-        public static int GetInt(string key, int def = 0) => Values.TryGetValue(key, out var v) && v is long l ? (int)l : def;
         public static float GetFloat(string key, float def = 0) => Values.TryGetValue(key, out var v) && (v is double || v is long) ? Convert.ToSingle(v) : def;
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) => Values.Remove(key);

@@ -131,7 +131,8 @@ public static class Program
         foreach (var g in UnityEngine.Object.FindObjectsOfType<UnitPlayback>())
             Console.WriteLine($"ghost {g.name} ({g.transform.position.x:F2}, {g.transform.position.y:F2})");
         foreach (var pu in UnityEngine.Object.FindObjectsOfType<PlaceUnit>())
-            Console.WriteLine($"placed {pu.ID} {pu.UD.id} ({pu.transform.position.x:F2}, {pu.transform.position.y:F2}) picture {pu.GetComponent<SpriteRenderer>().sprite?.name} {pu.GetComponent<SpriteRenderer>().sprite?.rect.size}");
+            Console.WriteLine($"placed {pu.ID} {pu.UD.id} ({pu.transform.position.x:F2}, {pu.transform.position.y:F2}) picture {pu.GetComponent<SpriteRenderer>().sprite?.name} {pu.GetComponent<SpriteRenderer>().sprite?.rect.size}"
+                + (pu.pud.scale != null ? $" scale ({pu.pud.scale.x}, {pu.pud.scale.y}) drawn {pu.GetComponent<SpriteRenderer>().drawMode} {pu.GetComponent<SpriteRenderer>().size}" : ""));
         foreach (var mm in UnityEngine.Object.FindObjectsOfType<UI_MiniMap>())
             Console.WriteLine($"mini map: camera ({mm.WorldCamera.transform.position.x:F2}, {mm.WorldCamera.transform.position.y:F2}), view frame at {mm.displayRangeImage.rectTransform.anchoredPosition} size {mm.displayRangeImage.rectTransform.sizeDelta}");
     }

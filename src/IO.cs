@@ -27,13 +27,15 @@ public static class IO
 
     /// <summary>
     /// The folders in path (Data.GameFilePath when null) that match searchPattern (all when null), sorted by
-    /// name. The folder is made when it does not exist yet, so the game's folders exist from the start.
+    /// name. The folder is made when it does not exist yet (with Data.GameFilePath its 素材包 folder too), so
+    /// the game's folders exist from the start.
     /// </summary>
     public static DirectoryInfo[] GetAllGameDirectory(string path, string searchPattern = null)
     {
         if (path == null)
         {
             path = Data.GameFilePath;
+            Directory.CreateDirectory(Data.MaterialPackagePath);
         }
         DirectoryInfo di = new DirectoryInfo(path);
         if (!di.Exists)

@@ -73,6 +73,22 @@ public class PlaceUnit : MonoBehaviour
         sr.sortingOrder = ud.sortingOrder;
     }
 
+    /// <summary>
+    /// Covers scale cells: stretched to them, or tiled (平铺) by repeating the sprite over them.
+    /// </summary>
+    public void SetScale(Vector2 scale, bool tile)
+    {
+        if (tile)
+        {
+            sr.drawMode = SpriteDrawMode.Tiled;
+            sr.size = Vector2.Scale(sr.sprite.bounds.size, scale);
+        }
+        else
+        {
+            transform.localScale = scale;
+        }
+    }
+
     public Vector2 GetPos()
     {
         return transform.position;

@@ -144,6 +144,30 @@ public static class PlaceUnitManager
         return pus.ToArray();
     }
 
+    /// <summary>
+    /// Places ud as one unit over the grid cells from the cell of a to the cell of b (拉升, 平铺): centred on
+    /// them, its scale the number of cells; tile (平铺) draws its sprite repeated over them.
+    /// </summary>
+    public static PlaceUnit CreatePlaceUnit_Pull(UnitData ud, Vector2 a, Vector2 b, bool tile, bool canEdit = true)
+    {
+        Vector2 size = GridData.GridSize;
+        if (size.x <= 0 || size.y <= 0)
+        {
+            size = GridData.InitGridSize;
+        }
+        Vector2 from = ToGrid(Vector2.Min(a, b));
+        Vector2 to = ToGrid(Vector2.Max(a, b));
+        PlaceUnit pu = Place(ud, (from + to) * 0.5f, canEdit);
+        if (pu != null)
+        {
+            Vector2 scale = new Vector2(Mathf.Round((to.x - from.x) / size.x) + 1, Mathf.Round((to.y - from.y) / size.y) + 1);
+            pu.pud.scale = new VectorData(scale.x, scale.y);
+            pu.SetScale(scale, tile);
+            RaiseCreateEnd(new PlaceUnit[] { pu });
+        }
+        return pu;
+    }
+
     static PlaceUnit Place(UnitData ud, Vector2 pos, bool canEdit)
     {
         if (ud == null)

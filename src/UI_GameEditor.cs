@@ -15,12 +15,13 @@ using UnityEngine.EventSystems;
 /// set; with no game at all the player chooses one of theirs first. The level opened is the one a test
 /// run came back from (GameEditor.useLevelId), else the initial level; its placed units are shown
 /// (PlaceUnitManager). A click on the grid places the unit chosen in the place panel (every cell of the
-/// dragged rectangle in 矩形 mode) or, with none chosen, chooses the placed unit there; Alt+click points
-/// the chosen placed unit at the one clicked (IPointing). The placed units are listed per unit
+/// dragged rectangle in 矩形 mode, one unit scaled over it in 拉升 and 平铺) or, with none chosen,
+/// chooses the placed unit there; Alt+click points the chosen placed unit at the one clicked (IPointing). The placed units are listed per unit
 /// (UI_ObjectSelectTag). The path panel lists the level's path units (SK_PathMove); for the one chosen
 /// it lists its nodes as their pointings chain them (SK_PathMove.initNodeUnit, SK_PathNode.target),
 /// each node placed on the path layer is added to its end, and the loop toggle sets its SK_PathMove.loop.
-/// Nothing is written to the game's files: 测试 plays the game as edited (GameLoadMode.Test).
+/// Nothing is written to the game's files: 测试 plays the game as edited (GameLoadMode.Test), 继续测试 goes
+/// on with the test run left. Escape opens the pause menu.
 /// </summary>
 public class UI_GameEditor : MonoBehaviour
 {
@@ -92,8 +93,9 @@ public class UI_GameEditor : MonoBehaviour
         {
             GameData.SetInstance(GameEditor.GameFileToGameData(GameEditor.loadFilePath));
             GameEditor.loadFilePath = null;
-            // A game read anew has no view of the editor left to go back to.
+            // A game read anew has no view of the editor left to go back to, nor a test run to go on with.
             GameEditor.ed = new GameEditor.EditorData();
+            CTGAD = null;
         }
         if (GameData.GetInstance() == null)
         {
@@ -167,6 +169,18 @@ public class UI_GameEditor : MonoBehaviour
             isDown = false;
             OnClickGrid(downPos, MouseWorldPos());
         }
+        // Escape opens the pause menu (返回主菜单, 设置) as in a level.
+        if (XInput.IsPressEscKey(0))
+        {
+            if (UI_Menu.Instance && UI_Menu.Instance.gameObject.activeSelf && UI_NodeManager.NMCount <= 1)
+            {
+                UI_Menu.Instance.Close();
+            }
+            else if (UI_NodeManager.NMCount <= 0)
+            {
+                UI_Menu.Create();
+            }
+        }
     }
 
     static Vector2 MouseWorldPos()
@@ -200,9 +214,12 @@ public class UI_GameEditor : MonoBehaviour
         {
             return;
         }
-        PlaceUnit[] pus = placeObjectPanel.CurrentPlaceMode == UI_PlaceObjectPanel.PlaceMode.Rect
+        UI_PlaceObjectPanel.PlaceMode pm = placeObjectPanel.CurrentPlaceMode;
+        PlaceUnit[] pus = pm == UI_PlaceObjectPanel.PlaceMode.Rect
             ? PlaceUnitManager.CreatePlaceUnit(ud, a, b)
-            : new PlaceUnit[] { PlaceUnitManager.CreatePlaceUnit(ud, b) };
+            : new PlaceUnit[] { pm == UI_PlaceObjectPanel.PlaceMode.Pull || pm == UI_PlaceObjectPanel.PlaceMode.Tile
+                ? PlaceUnitManager.CreatePlaceUnit_Pull(ud, a, b, pm == UI_PlaceObjectPanel.PlaceMode.Tile)
+                : PlaceUnitManager.CreatePlaceUnit(ud, b) };
         if (GameEditor.Layer == "Path" && currentPath)
         {
             for (int i = 0; i < pus.Length; i++)
@@ -438,7 +455,8 @@ public class UI_GameEditor : MonoBehaviour
 
     /// <summary>
     /// 测试: plays the game as edited (nothing is saved) from its start, in test mode; its win panel and
-    /// its menu come back to the editor.
+    /// its menu come back to the editor. 游戏起点 placed in the initial level is the game's start, and a
+    /// placed 测试起点 is where the test starts, in its level.
     /// </summary>
     public void OnClickTestButton()
     {
@@ -447,10 +465,47 @@ public class UI_GameEditor : MonoBehaviour
         {
             return;
         }
+        foreach (LevelData ld in gd.lda.ldArray)
+        {
+            foreach (PlaceUnitData pud in ld.puda != null ? ld.puda.pudArray : new PlaceUnitData[0])
+            {
+                if (pud.udID == "Origin" && ld.isInit)
+                {
+                    gd.od.originPos = pud.pos;
+                }
+                else if (pud.udID == "Origin_Test")
+                {
+                    GameEditor.useLevelId = ld.id;
+                    GameEditor.usePos = pud.pos.ToVector2();
+                }
+            }
+        }
+        Test(gd, true);
+    }
+
+    /// <summary>
+    /// 继续测试: plays the game as edited from where the last test run was left (its archive, level and
+    /// the player's place); nothing when no test run was left yet.
+    /// </summary>
+    public void OnClickContinueTestButton()
+    {
+        GameData gd = GameData.GetInstance();
+        if (gd == null || CTGAD == null)
+        {
+            return;
+        }
+        gd.Gad = CTGAD;
+        GameEditor.useLevelId = CTLevelID;
+        GameEditor.usePos = CTPos;
+        Test(gd, false);
+    }
+
+    void Test(GameData gd, bool anew)
+    {
         Game.gli.loadMode = GameLoadInfo.GameLoadMode.Test;
         Game.gli.gameMode = GameMode.None;
-        Game.gli.isRestart = true;
-        Game.gli.clearGameArchiveData = true;
+        Game.gli.isRestart = anew;
+        Game.gli.clearGameArchiveData = anew;
         Scene.LoadGameScene(gd);
     }
 }

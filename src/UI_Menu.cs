@@ -154,11 +154,12 @@ public class UI_Menu : MonoBehaviour, IPointerClickHandler
             gatdText.text = string.Empty;
 
             //显示属性文字
-            GameAttributeData gatd = GameData.GetInstance().Gatd;
+            // The editor with no game chosen yet has no attributes to list.
+            GameAttributeData gatd = GameData.GetInstance() != null ? GameData.GetInstance().Gatd : null;
 
             // Lists every public bool field of the attribute data that is true and has an
             // InfoAttribute name; the header is added before the first such entry.
-            System.Reflection.FieldInfo[] fis = gatd.GetType().GetFields();
+            System.Reflection.FieldInfo[] fis = gatd != null ? gatd.GetType().GetFields() : null;
 
             int count = 0;
 

@@ -20,12 +20,12 @@ public class EditorTests
         foreach (string d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
     }
 
-    static void OpenEditor(string name)
+    static void OpenEditor(string name, bool pack = true)
     {
         string files = Path.Combine(Harness.Fresh(), "GameFile");
         level = Path.Combine(files, "我的游戏", name);
         Copy(Harness.Data(name), level);
-        Copy(Harness.Data("AG_EditPack"), Path.Combine(files, "素材包", "AG_EditPack"));
+        if (pack) Copy(Harness.Data("AG_EditPack"), Path.Combine(files, "素材包", "AG_EditPack"));
         Scene.LoadScene("MainMenu", 0);
         Engine.Run(5);
         GameEditor.loadFilePath = level;
@@ -40,13 +40,24 @@ public class EditorTests
     }
 
     /// <summary>A click of the left button on that point of the level.</summary>
-    static void ClickGrid(float x, float y)
+    static void ClickGrid(float x, float y) => DragGrid(x, y, x, y);
+
+    /// <summary>The left button pressed on one point of the level and let go on another.</summary>
+    static void DragGrid(float ax, float ay, float bx, float by)
     {
-        Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(x, y)));
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(ax, ay)));
         Input.SetKey(KeyCode.Mouse0, true);
         Engine.Step();
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(bx, by)));
         Input.SetKey(KeyCode.Mouse0, false);
         Engine.Step();
+    }
+
+    static void Escape()
+    {
+        Input.SetKey(KeyCode.Escape, true);
+        Engine.Step();
+        Input.SetKey(KeyCode.Escape, false);
     }
 
     static PlaceUnit Placed(string id) => PlaceUnitManager.GetPlaceUnit(id);
@@ -133,5 +144,70 @@ public class EditorTests
         Assert.True(Scene.IsEditorScene);
         Assert.NotNull(Placed("U1"));
         Assert.Equal(File.ReadAllText(Path.Combine(Harness.Data("AG_EditPlace"), "LevelDataArray.json")), File.ReadAllText(Path.Combine(level, "LevelDataArray.json")));
+    }
+
+    [Fact]
+    public void PullAndTilePlaceOneUnitScaledOverTheDraggedCellsTileDrawsItTiled()
+    {
+        OpenEditor("AG_EditPlace");
+        Click("障碍");
+        Click("墙1");
+        Click("拉升");
+        DragGrid(0.5f, 2.5f, 1.7f, 3.1f);
+        Click("平铺");
+        DragGrid(2.5f, 2.5f, 3.7f, 3.1f);
+        PlaceUnit pull = Placed("U1"), tile = Placed("U2");
+        Assert.Null(Placed("U3"));
+        Assert.Equal((0.96f, 2.56f), (Mathf.Round(pull.GetPos().x * 100) / 100, Mathf.Round(pull.GetPos().y * 100) / 100));
+        Assert.Equal(new Vector2(3, 2), pull.pud.scale.ToVector2());
+        Assert.Equal(new Vector2(3, 2), (Vector2)pull.transform.localScale);
+        Assert.Equal((2.88f, 2.56f), (Mathf.Round(tile.GetPos().x * 100) / 100, Mathf.Round(tile.GetPos().y * 100) / 100));
+        Assert.Equal(new Vector2(3, 2), tile.pud.scale.ToVector2());
+        Assert.Equal(SpriteDrawMode.Tiled, tile.GetComponent<SpriteRenderer>().drawMode);
+    }
+
+    [Fact]
+    public void PlayersAreMadeAtTheGameStartATestStartsAtTheTestStartContinuesWhereLeftAndEscapeLeavesTheEditor()
+    {
+        OpenEditor("AG_EditPlace");
+        Click("特殊");
+        Click("游戏起点");
+        ClickGrid(3.6f, 1.7f);
+        Click("测试起点");
+        ClickGrid(4.2f, 1.0f);
+        Click("测试");
+        Engine.Run(10);
+        Assert.Equal(3.52f, Unit.GetPlayerUnit().GetPos().x, 2);
+        Engine.Run(90);
+        Assert.Equal(4.16f, Unit.GetPlayerUnit().GetPos().x, 2);
+        Input.SetKey(KeyCode.A, true);
+        Engine.Run(30);
+        Input.SetKey(KeyCode.A, false);
+        Engine.Run(30);
+        Vector2 left = Unit.GetPlayerUnit().GetPos();
+        Escape();
+        Click("返回编辑器");
+        Engine.Run(10);
+
+        Click("继续测试");
+        Engine.Run(100);
+        Assert.Equal(left.x, Unit.GetPlayerUnit().GetPos().x, 2);
+        Escape();
+        Click("返回编辑器");
+        Engine.Run(10);
+        Assert.True(Scene.IsEditorScene);
+        Escape();
+        Click("返回主菜单");
+        Engine.Run(10);
+        Assert.True(Scene.IsMainMenuScene);
+    }
+
+    [Fact]
+    public void OnAFreshHomeThePackPanelOpensAndListsNoPack()
+    {
+        OpenEditor("AG_EditPlace", false);
+        Click("素材包");
+        UI_SelectBoxPanel sbp = Object.FindObjectOfType<UI_SelectBoxPanel>();
+        Assert.Equal(new[] { "下载", "默认", "取消选择" }, sbp.GetComponentsInChildren<UI_SelectBox>().Select(sb => sb.GetComponentInChildren<Text>().text));
     }
 }

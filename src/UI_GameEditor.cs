@@ -16,10 +16,11 @@ using UnityEngine.EventSystems;
 /// run came back from (GameEditor.useLevelId), else the initial level; its placed units are shown
 /// (PlaceUnitManager). A click on the grid places the unit chosen in the place panel (every cell of the
 /// dragged rectangle in 矩形 mode, one unit scaled over it in 拉升 and 平铺) or, with none chosen,
-/// chooses the placed unit there; Alt+click points the chosen placed unit at the one clicked (IPointing). The placed units are listed per unit
-/// (UI_ObjectSelectTag). The path panel lists the level's path units (SK_PathMove); for the one chosen
-/// it lists its nodes as their pointings chain them (SK_PathMove.initNodeUnit, SK_PathNode.target),
-/// each node placed on the path layer is added to its end, and the loop toggle sets its SK_PathMove.loop.
+/// chooses the placed unit there; Alt+click points the chosen placed unit at the one clicked
+/// (IPointing). The placed units are listed per unit (UI_ObjectSelectTag). The path panel lists the
+/// level's path units (SK_PathMove); for the one chosen it lists its nodes as their pointings chain
+/// them (SK_PathMove.initNodeUnit, SK_PathNode.target), each node placed on the path layer is added to
+/// its end, and the loop toggle sets its SK_PathMove.loop.
 /// Nothing is written to the game's files: 测试 plays the game as edited (GameLoadMode.Test), 继续测试 goes
 /// on with the test run left. Escape opens the pause menu.
 /// </summary>

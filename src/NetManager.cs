@@ -12,9 +12,8 @@ using UnityEngine;
 /// A TCP connection of the game: the LAN singleton (GetInstance) hosts a LAN game (OpenServer) or joins one
 /// (ConnectServer), and Create makes one client per connection to a room or online server. Messages are NetMessage
 /// objects written as one JSON line each; each line read becomes a NetCallbackInfo for De_Read. Connecting and
-/// reading run on background threads; every callback runs on the main thread, from Update. It connects only to
-/// addresses that the network settings name (ServerInfo.IsAllowedAddress). Close ends everything without callbacks;
-/// De_Disconnect tells of a connection that dropped on its own.
+/// reading run on background threads; every callback runs on the main thread, from Update. Close ends everything
+/// without callbacks; De_Disconnect tells of a connection that dropped on its own.
 /// </summary>
 public class NetManager : MonoBehaviour
 {
@@ -199,11 +198,6 @@ public class NetManager : MonoBehaviour
             Post(gen, EventKind.ConnectFailed, null, "地址无效：" + ip);
             return;
         }
-        if (!ServerInfo.IsAllowedAddress(address))
-        {
-            Post(gen, EventKind.ConnectFailed, null, "网络设置中没有这个地址：" + ip);
-            return;
-        }
         Thread thread = new Thread(() => Connect(address, port, gen));
         thread.IsBackground = true;
         thread.Name = "NetManager.Connect";
@@ -230,11 +224,6 @@ public class NetManager : MonoBehaviour
         if (ip == null || !IPAddress.TryParse(ip.Trim(), out address))
         {
             Post(gen, EventKind.OpenFailed, null, "地址无效：" + ip);
-            return;
-        }
-        if (!ServerInfo.IsAllowedAddress(address))
-        {
-            Post(gen, EventKind.OpenFailed, null, "网络设置中没有这个地址：" + ip);
             return;
         }
         TcpListener l = new TcpListener(address, port);

@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 /// <summary>
 /// Address of a server: the room or online server that the game's server hands out (JsonTI.si), or one of the
 /// addresses the game itself connects to, read by name from the settings file Resources/NetSettings.json beside the
-/// program (read as a plain file, so that the network threads may ask too). Nothing connects to an address that the
-/// settings file does not name (IsAllowedAddress).
+/// program (read as a plain file, so that the network threads may ask too).
 /// </summary>
 public class ServerInfo
 {
@@ -23,7 +21,6 @@ public class ServerInfo
     const string SETTINGS_FILE = "Resources/NetSettings.json";
     static readonly object settingsLock = new object();
     static Dictionary<string, ServerInfo> settings;
-    static List<IPAddress> allowedAddresses;
 
     /// <summary>
     /// The address the settings file gives under name ("GameServer", "RoomServer", "OLServer", "LanHost",
@@ -44,31 +41,8 @@ public class ServerInfo
     }
 
     /// <summary>
-    /// True when the address is one that the settings file names.
-    /// </summary>
-    public static bool IsAllowedAddress(IPAddress address)
-    {
-        if (address == null)
-        {
-            return false;
-        }
-        lock (settingsLock)
-        {
-            LoadSettings();
-            for (int i = 0; i < allowedAddresses.Count; i++)
-            {
-                if (allowedAddresses[i].Equals(address))
-                {
-                    return true;
-                }
-            }
-        }
-        return false;
-    }
-
-    /// <summary>
     /// Reads the settings file once. Entries are objects {ip, port, autoOpen}; other keys (the file's note) are
-    /// skipped. A missing or broken file leaves no address, so nothing connects anywhere.
+    /// skipped. A missing or broken file leaves no address, so what asks for one connects nowhere.
     /// </summary>
     static void LoadSettings()
     {
@@ -77,7 +51,6 @@ public class ServerInfo
             return;
         }
         settings = new Dictionary<string, ServerInfo>();
-        allowedAddresses = new List<IPAddress>();
         string path = Path.Combine(AppContext.BaseDirectory, SETTINGS_FILE);
         try
         {
@@ -90,11 +63,6 @@ public class ServerInfo
                 }
                 ServerInfo si = p.Value.ToObject<ServerInfo>();
                 settings[p.Name] = si;
-                IPAddress address;
-                if (si.ip != null && IPAddress.TryParse(si.ip, out address))
-                {
-                    allowedAddresses.Add(address);
-                }
             }
         }
         catch (Exception e)

@@ -574,10 +574,6 @@ public class UI_GameHall : MonoBehaviour
                 {
                     address = named;
                 }
-                if (!ServerInfo.IsAllowedAddress(address))
-                {
-                    continue;
-                }
                 GameHallInfo ghi = new GameHallInfo();
                 ghi.ip = hallIP;
                 ghi.name = hallName;

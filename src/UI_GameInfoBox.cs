@@ -164,12 +164,12 @@ public class UI_GameInfoBox : MonoBehaviour
 
     /// <summary>
     /// Asks the server for the level's details (description, attributes, figures) by its server
-    /// path; callback runs when the reply is in.
+    /// path, or without one by its id ("[FAGF]"); callback runs when the reply is in.
     /// </summary>
-    public void LoadServerGameFileInfo(string serverPath, Data.D_Void callback = null)
+    public void LoadServerGameFileInfo(string serverPath, Data.D_Void callback = null, string id = null)
     {
         int index = ++loadIndex;
-        if (serverPath == null)
+        if (serverPath == null && id == null)
         {
             if (callback != null)
             {
@@ -177,11 +177,19 @@ public class UI_GameInfoBox : MonoBehaviour
             }
             return;
         }
-        ClientControl.Send("[GGF]", serverPath, (reply) =>
+        JsonTI jti = new JsonTI();
+        jti.type = serverPath != null ? "[GGF]" : "[FAGF]";
+        jti.content = serverPath;
+        jti.gffi = serverPath != null ? null : new GameFileFindInfo { id = id };
+        ClientControl.Send(jti, (reply) =>
         {
             if (!this || index != loadIndex)
             {
                 return;
+            }
+            if (reply != null && reply.gfia != null && reply.gfia.gfis != null && reply.gfia.gfis.Length > 0)
+            {
+                reply.gfi = reply.gfia.gfis[0];
             }
             if (reply != null && reply.gfi != null)
             {
@@ -229,7 +237,7 @@ public class UI_GameInfoBox : MonoBehaviour
         else
         {
             string path = gid.GetServerFullPath() != null ? gid.GetServerFullPath() : gid.GetFileFullPath();
-            LoadServerGameFileInfo(path, callback);
+            LoadServerGameFileInfo(path, callback, gid.id);
         }
     }
 

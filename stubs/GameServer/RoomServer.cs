@@ -18,8 +18,9 @@ namespace GameServer
     /// {type, data, userInfo, error}, as the game's NetManager writes them. Rooms ("[MP_*]"): a request is answered
     /// with its own type; "[MP_FI]" goes to the room (to every member, the sender too, or to its target) with the
     /// sender as userInfo; enters, exits and room changes are pushed. Ghosts and chat: "[CI]" gets the sync settings
-    /// ("[SI]"), "[OL_U]" goes to the others of the room (without a room: of the same level) as "[S]", "[OI]" to all of
-    /// them as "[I]". Nothing is kept once the server stops.
+    /// ("[SI]") and the others' last places, "[OL_U]" goes to the others of the room (without a room: of the same level)
+    /// as "[S]", "[OI]" to them as "[I]" (in a room to its sender too); "[AOC]" of a user with the right "OLAdm" gives
+    /// its target "[I]" (a notice or warning) or "[B]" (a ban). Nothing is kept once the server stops.
     /// </summary>
     public class RoomServer
     {
@@ -29,6 +30,7 @@ namespace GameServer
             public JObject user;    // the last userInfo it sent, else from its [CI]
             public string gameID;
             public JObject room;
+            public JObject last;    // its last move: the first action of its last "[OL_U]", at its last position
         }
 
         readonly TcpListener listener;
@@ -184,15 +186,33 @@ namespace GameServer
                 case "[CI]": // ClientInfo: the player on this connection
                     c.gameID = (string)data?["gameID"];
                     c.user ??= new JObject { ["id"] = data?["playerID"], ["name"] = data?["playerName"] };
+                    c.last = null;
                     Send(c, "[SI]", sync);
+                    foreach (Client o in Near(c).Where(o => o != c && o.last != null)) Send(c, "[S]", o.last);
                     return;
                 case "[OL_U]": // GameOnlineInfo: the player's moves, to the others as a ghost
                     if (data?["isViewMode"]?.Value<bool>() == true) return;
                     foreach (Client o in Near(c).Where(o => o != c)) Send(o, "[S]", data["uri"]);
+                    if (data["uri"]?["uras"]?.FirstOrDefault() is JObject first)
+                    {
+                        c.last = (JObject)data["uri"].DeepClone();
+                        first = (JObject)first.DeepClone();
+                        first["pos"] = data["pos"] ?? first["pos"];
+                        c.last["uras"] = new JArray(first);
+                    }
                     return;
-                case "[OI]": // OnlineInfo: a chat line
-                    foreach (Client o in Near(c)) Send(o, "[I]", data);
+                case "[OI]": // OnlineInfo: a chat line; outside a room its sender shows it already
+                    foreach (Client o in Near(c).Where(o => c.room != null || o != c)) Send(o, "[I]", data);
                     return;
+                case "[AOC]": // AOControl {targetID, type "[AO_I]" a notice (info), "[AO_W]" a warning, "[AO_B]" a ban}
+                    {
+                        if (Server.Running?.Can((string)c.user?["id"], "OLAdm") != true) return;
+                        string t = (string)data["type"];
+                        string text = t == "[AO_I]" ? (string)data["info"] : "<color=red>[系统]: 你因违规发言被警告</color>";
+                        foreach (Client o in clients.Where(o => (string)o.user?["id"] == (string)data["targetID"]))
+                            Send(o, t == "[AO_B]" ? "[B]" : "[I]", t == "[AO_B]" ? null : new JObject { ["content"] = text });
+                        return;
+                    }
             }
         }
 

@@ -21,7 +21,8 @@ namespace GameServer
     /// shares and reports in state.json, recordings in REC/&lt;level id&gt;/&lt;user id&gt;.json. Its levels are the
     /// level folders DataBase/GF/&lt;category&gt;/AG_&lt;level id&gt; (put there by hand: the game uploads no level),
     /// which the game addresses as "X:\DataBase\GF\...". Accounts get the ids U1, U2, ...: no Steam ("S_") ids.
-    /// Rights ("SetLevel", "SetTag", "RecommendLevel", "DeleteRL") come only from a user's "rights" in state.json.
+    /// Rights ("SetLevel", "SetTag", "RecommendLevel", "DeleteRL", "OLAdm") come only from a user's "rights" in state.json,
+    /// server achievements ("[AIA]") only from its "aia" there.
     /// </summary>
     public class Server
     {
@@ -51,7 +52,10 @@ namespace GameServer
         }
 
         /// <summary>Listens at 127.0.0.1:port (0: a free port) with its data in folder, until Stop.</summary>
-        public static Server Start(string folder, int port) => new Server(folder, port);
+        public static Server Start(string folder, int port) => Running = new Server(folder, port);
+
+        /// <summary>The last started server, whose users' rights the room server asks.</summary>
+        public static Server Running;
 
         public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
@@ -157,7 +161,8 @@ namespace GameServer
                 case "<Report>":
                     Arr(db, "reports").Add(q);
                     return Save(new JObject());
-                case "[AIA]": // no server achievements are kept
+                case "[AIA]": // the user's achievements (AchievementInfoArray), kept in state.json and set by hand as rights are
+                    return new JObject { ["aia"] = db["users"]?[user ?? ""]?["aia"] };
                 case "[CS]":
                     return new JObject();
 
@@ -336,7 +341,10 @@ namespace GameServer
             return u;
         }
 
-        bool Can(string user, string right) => db["users"]?[user ?? ""]?["rights"]?.Values<string>().Contains(right) == true;
+        public bool Can(string user, string right)
+        {
+            lock (db) return db["users"]?[user ?? ""]?["rights"]?.Values<string>().Contains(right) == true;
+        }
 
         /// <summary>The server's statistics of a level, and the user's relation to it.</summary>
         JObject Sgi(string id, string user)

@@ -2601,6 +2601,8 @@ public class Game : MonoBehaviour
                 }
             }
         }
+        // The chosen replays (UI_RankingList) belong to the replay that ends here.
+        gli.uRecArray = null;
         Scene.LoadScene("MainMenu", 0.01f);
     }
 

@@ -19,12 +19,13 @@ public class MultiplayerTests
     static NetManager other;
     static readonly List<NetCallbackInfo> got = new List<NetCallbackInfo>();
     static readonly UserInfo yi = new UserInfo { id = "U9", name = "乙" };
-    static string level;
+    static string level, folder;
 
     static void Start()
     {
         Harness.Fresh();
-        server = GameServer.Server.Start(Path.Combine(Path.GetTempPath(), "gameserver_" + Guid.NewGuid().ToString("N")), 0);
+        folder = Path.Combine(Path.GetTempPath(), "gameserver_" + Guid.NewGuid().ToString("N"));
+        server = GameServer.Server.Start(folder, 0);
         GameServer.RoomServer.Rooms = GameServer.RoomServer.Start(0);
         GameServer.RoomServer.Online = GameServer.RoomServer.Start(0);
         ServerInfo.GetSetting("GameServer");
@@ -163,6 +164,41 @@ public class MultiplayerTests
             Assert.Equal("MPRace", GameData.GetInstance().gid.name);
             Assert.Equal(2, Multiplayer.GetInstance().gri.playerCount);
             Until(() => Got("[MP_PEN]")?.userInfo.name == "甲");
+        }
+        finally { Stop(); }
+    }
+
+    [Fact]
+    public void JoiningARoomWhoseLevelIsNotHereDownloadsItFromTheServerAfterAWrongPasswordAndTheRightOne()
+    {
+        Start();
+        try
+        {
+            Copy(level, Path.Combine(folder, "DataBase/GF/玩家创作/AG_mp-race"));
+            Directory.Delete(level, true);
+            Connect(GameServer.RoomServer.Rooms);
+            Send("[MP_CR]", new Multiplayer.GameRoomInfo { roomID = "乙", roomCode = "1", gm = Multiplayer.GameRoomInfo.GameMode.Racing, gid = GameInfo.Create(Harness.Data("AG_MPRace")).gid });
+            Until(() => Got("[MP_CR]") != null);
+            UI_MultiplayerPanel mp = UI_MainMenu.GetMainMenu().mp;
+            mp.Open();
+            Until(() => mp.griSP.List.Any());
+            mp.griSP.List[0].OnClick();
+            UI_SelectFrame join = mp.buttonSP.List.First(f => f.GetText() == "加入房间");
+            Until(() => join.GetInteractable());                            // the level's info, found by its id
+            foreach (string code in new[] { "2", "1" })                     // a wrong password, then 加入房间 again
+            {
+                join.OnClick();
+                Until(() => Object.FindObjectOfType<UI_TextInputBox>() != null);
+                Object.FindObjectOfType<UI_TextInputBox>().inputField.text = code;
+                Object.FindObjectOfType<UI_TextInputBox>().OnConfirm();
+                Engine.Step();
+            }
+            Until(() => Object.FindObjectOfType<UI_TextInputBox>() != null); // asked again once it is downloaded
+            Object.FindObjectOfType<UI_TextInputBox>().inputField.text = "1";
+            Object.FindObjectOfType<UI_TextInputBox>().OnConfirm();
+            Until(() => Multiplayer.GetInstance().gri != null);
+            Assert.True(File.Exists(level + "/GameInfoData.json"));
+            Assert.Equal("MPRace", GameData.GetInstance().gid.name);
         }
         finally { Stop(); }
     }

@@ -268,6 +268,37 @@ public class OnlineTests
     }
 
     [Fact]
+    public void TheRankingListPlaysTheChosenPlayersRecordingsAsGhostsInPlaybackMode()
+    {
+        Start();
+        try
+        {
+            UI_MainMenu mm = Menu();
+            foreach (string name in new[] { "甲", "乙" })
+            {
+                LogIn(name);
+                PlayToTheExit();
+                Until(() => File.Exists(Path.Combine(folder, "REC/onlineA/" + User.GetUserID() + ".json")));
+                Game.Quit();
+                Engine.Run(2);
+                User.Clear();
+            }
+            mm = Menu();
+            LogIn("丙");
+            ServerTab(mm).rankingButton.onClick.Invoke();
+            Until(() => Find<UI_RankingList>() != null);
+            UI_RankingList rl = Find<UI_RankingList>();
+            rl.playbackButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            rl.GetComponentsInChildren<UI_RankingListInfo>().ToList().ForEach(r => r.GetComponent<UnityEngine.UI.Button>().onClick.Invoke());
+            rl.playbackButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Until(() => Object.FindObjectsOfType<UnitPlayback>().Length == 2 && Object.FindObjectsOfType<UnitPlayback>().All(g => g.transform.position.x > 4f));
+            Assert.Equal(GameMode.Playback, Game.gli.gameMode);
+            Assert.Equal(new[] { "U1", "U2" }, Game.gli.uRecArray);
+        }
+        finally { Stop(); User.Clear(); Game.gli.uRecArray = null; }
+    }
+
+    [Fact]
     public void WithTheServerStoppedEachRequestRefusesWithTheGamesMessageAndPlayGoesOn()
     {
         Start();

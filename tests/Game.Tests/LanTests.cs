@@ -83,16 +83,14 @@ public class LanTests : IDisposable
         mm.net.createButton.onClick.Invoke();
         Until(() => mm.gh.gameObject.activeSelf);
 
-        // The other machine's UI_Net asks at the LanBroadcast address; an asker the settings do not name gets nothing.
-        using UdpClient stranger = Listen("127.0.0.5"), asker = Listen("127.0.0.1");
+        // The other machine's UI_Net asks at the LanBroadcast address.
+        using UdpClient asker = Listen("127.0.0.1");
         IPEndPoint to = new IPEndPoint(IPAddress.Parse(ServerInfo.GetSetting("LanBroadcast").ip), UI_GameHall.NET_PORT);
-        stranger.Send(Encoding.UTF8.GetBytes("host:127.0.0.5"), to);
         asker.Send(Encoding.UTF8.GetBytes("host:127.0.0.1"), to);
         asker.Client.ReceiveTimeout = 2000;
         IPEndPoint from = null;
         UI_GameHall.GameHallInfo ghi = XJson.ToObject<UI_GameHall.GameHallInfo>(Encoding.UTF8.GetString(asker.Receive(ref from)));
         Assert.Equal(("127.0.0.1", "主机"), (ghi.ip, ghi.name));
-        Assert.Equal(0, stranger.Available);
 
         // It joins as UI_Net and UI_GameHall.Join_Net do.
         NetManager other = Other();

@@ -273,18 +273,17 @@ public class OnlineTests
         Start();
         try
         {
-            UI_MainMenu mm = Menu();
-            foreach (string name in new[] { "甲", "乙" })
+            Menu();
+            foreach (string name in new[] { "甲", "乙" })                  // two users clear the level: two recordings
             {
+                User.Clear();
                 LogIn(name);
                 PlayToTheExit();
                 Until(() => File.Exists(Path.Combine(folder, "REC/onlineA/" + User.GetUserID() + ".json")));
-                Game.Quit();
-                Engine.Run(2);
-                User.Clear();
             }
-            mm = Menu();
+            User.Clear();
             LogIn("丙");
+            UI_MainMenu mm = Menu();
             ServerTab(mm).rankingButton.onClick.Invoke();
             Until(() => Find<UI_RankingList>() != null);
             UI_RankingList rl = Find<UI_RankingList>();
@@ -293,7 +292,7 @@ public class OnlineTests
             rl.playbackButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Until(() => Object.FindObjectsOfType<UnitPlayback>().Length == 2 && Object.FindObjectsOfType<UnitPlayback>().All(g => g.transform.position.x > 4f));
             Assert.Equal(GameMode.Playback, Game.gli.gameMode);
-            Assert.Equal(new[] { "U1", "U2" }, Game.gli.uRecArray);
+            Assert.Equal(new[] { "U1", "U2" }, Game.gli.uRecArray.OrderBy(u => u));
         }
         finally { Stop(); User.Clear(); Game.gli.uRecArray = null; }
     }

@@ -31,6 +31,7 @@ namespace UnityEngine
     {
         public Rect rect { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100;
+        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) =>
             new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit };
     }

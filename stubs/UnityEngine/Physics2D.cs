@@ -23,15 +23,7 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Player" };
-        public int value;
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-            return mask;
-        }
     }
 
     public struct ContactFilter2D
@@ -280,7 +272,6 @@ namespace UnityEngine
     /// lies within surfaceArc of its up (the transform's rotation plus rotationalOffset).</summary>
     public class PlatformEffector2D : Behaviour
     {
-        public bool useOneWay { get; set; } = true;
         public bool useColliderMask { get; set; } = true;
         public float rotationalOffset { get; set; }
         public float surfaceArc { get; set; } = 180;
@@ -413,7 +404,7 @@ namespace UnityEngine
         {
             if (!c.usedByEffector) return null;
             var e = c.GetComponent<PlatformEffector2D>();
-            return e != null && e.isActiveAndEnabled && e.useOneWay ? e : null;
+            return e != null && e.isActiveAndEnabled ? e : null;
         }
 
         static void Step(float dt)

@@ -188,9 +188,17 @@ public class MechanicsTests
         Assert.Equal(1.29f, player.GetYPos(), 2);
 
         // The falling block is put back up under the player, who stays on it.
-        player.SetPosAndClearForce(new Vector2(17.54f, 1.7f));
+        player.SetPosAndClearForce(new Vector2(17.54f, 2.1f));
         Engine.Run(70);
         Assert.True(U("fall").GetYPos() > 1.1f);
+        Assert.Equal(0.47f, player.GetYPos() - U("fall").GetYPos(), 2);
+
+        // It lands again with the player on it: both are pushed out along their contact, not sideways.
+        float x = player.GetXPos();
+        Engine.Run(30);
+        Assert.Equal(17.28f, U("fall").GetXPos(), 3);
+        Assert.InRange(U("fall").GetYPos(), 0.95f, 0.96f);
+        Assert.Equal(x, player.GetXPos(), 3);
         Assert.Equal(0.47f, player.GetYPos() - U("fall").GetYPos(), 2);
     }
 

@@ -1,7 +1,7 @@
 // Part of a plain stand-in for the Unity engine: 2D physics with axis-aligned boxes only (a circle, capsule or
 // polygon counts by its bounds). Each fixed step moves the bodies, pushes dynamic ones out of solid colliders
-// along the axis they moved in on, else that of their last contact, else the shorter one, and sends
-// OnCollision/OnTrigger Enter/Stay/Exit 2D.
+// along the axis they moved in on, else (when moving into a dynamic body they touched last step) that contact's
+// normal, else the shorter axis, and sends OnCollision/OnTrigger Enter/Stay/Exit 2D.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -460,8 +460,9 @@ namespace UnityEngine
                     int ax; float sign;
                     float before = axis == 0 ? Box.OX(cb.Shifted(-move, 0), ob) : Box.OY(cb.Shifted(0, -move), ob);
                     if (move != 0 && before <= Eps) { ax = axis; sign = move > 0 ? -1 : 1; }   // ran into it
-                    else if (pairMap.TryGetValue(Key(c, o), out var last) && !last.trigger)   // in contact last step: out along it
-                    { var ln = ReferenceEquals(last.a, c) ? last.normal : -last.normal; ax = ln.x != 0 ? 0 : 1; sign = ln[ax]; }
+                    else if (TypeOf(o) == RigidbodyType2D.Dynamic && pairMap.TryGetValue(Key(c, o), out var last) && !last.trigger &&
+                             (ReferenceEquals(last.a, c) ? last.normal : -last.normal) is var ln && Vector2.Dot(b.velocity - o.body.velocity, ln) < 0)
+                    { ax = ln.x != 0 ? 0 : 1; sign = ln[ax]; }   // moving into a dynamic body it touched last step: out along that contact
                     else { ax = ox < oy ? 0 : 1; sign = cb.Center(ax) >= ob.Center(ax) ? 1 : -1; }
                     var n = ax == 0 ? new Vector2(sign, 0) : new Vector2(0, sign);
                     var effector = OneWay(o);

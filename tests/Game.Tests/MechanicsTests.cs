@@ -200,6 +200,14 @@ public class MechanicsTests
         Assert.InRange(U("fall").GetYPos(), 0.95f, 0.96f);
         Assert.Equal(x, player.GetXPos(), 3);
         Assert.Equal(0.47f, player.GetYPos() - U("fall").GetYPos(), 2);
+
+        // Under the dropping block the player is pushed out beside it on the floor, not into the floor, and walks on.
+        player.SetPosAndClearForce(new Vector2(20.54f, 0.79f));
+        Engine.Run(90);
+        Assert.Equal(20.85f, player.GetXPos(), 2);
+        Assert.Equal(0.79f, player.GetYPos(), 2);
+        Press(KeyCode.D, 30);
+        Assert.True(player.GetXPos() > 21.5f);
     }
 
     [Fact]

@@ -31,8 +31,6 @@ public class AutoScale : MonoBehaviour
         scaleValue = Camera.main.orthographicSize / baseValue;
         // Each axis scales with the orthographic size relative to baseValue, never dropping below
         // its initial scale.
-        transform.localScale = new Vector3(Mathf.Clamp(scaleValue, initScale.x, scaleValue * initScale.x)
-            , Mathf.Clamp(scaleValue, initScale.y, scaleValue * initScale.y)
-            , Mathf.Clamp(scaleValue, initScale.z, scaleValue * initScale.z));
+        transform.localScale = initScale * Mathf.Max(scaleValue, 1);
     }
 }

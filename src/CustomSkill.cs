@@ -65,8 +65,7 @@ public class CustomSkill_Timer : Skill
                 runCD_ = initRunCD;
             }
 
-            // Ticks once immediately so the countdown starts on the init frame; with initRunCD
-            // above runCD the check in OnUpdate fails and the timer never runs.
+            // Ticks once immediately so the countdown starts on the init frame.
             OnUpdate();
         }
         else
@@ -82,10 +81,9 @@ public class CustomSkill_Timer : Skill
     {
         base.OnUpdate();
 
-        // The upper bound means an initRunCD larger than runCD leaves the timer idle for good;
-        // once runCD_ reaches zero after the last allowed run it stays at or below zero and the
+        // Once runCD_ reaches zero after the last allowed run it stays at or below zero and the
         // timer stops.
-        if (runCD_ > 0 && runCD_ <= runCD)
+        if (runCD_ > 0)
         {
             //减少时间
             runCD_ -= Time.deltaTime;
@@ -415,8 +413,7 @@ public class InductiveSkill : Skill
         if (ii.target != null)
         {
             // A second ray, only as long as the distance to the target, looks for blockers between
-            // them; any blocker cancels this frame's trigger unless ignoreObstacles is handled
-            // elsewhere.
+            // them; any blocker cancels this frame's trigger unless ignoreObstacles is set.
             hits = Physics2D.RaycastAll(pos, CDirection(inductiveDir), Vector2.Distance(pos, ii.target.GetPos(0)));
 
             for (int i = 0; i < hits.Length; i++)
@@ -428,7 +425,7 @@ public class InductiveSkill : Skill
 
                 Unit u = hits[i].transform.GetComponentInParent<Unit>();
 
-                if (u && TargetDetection(u, collisionType))
+                if (!ignoreObstacles && u && TargetDetection(u, collisionType))
                 {
                     return;
                 }

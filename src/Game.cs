@@ -2190,11 +2190,17 @@ public class Game : MonoBehaviour
                     GetInstance().SetEndCountdown(10);
                     return;
                 }
+                if (GetInstance().endCountdownTimer != null)
+                {
+                    GetInstance().endCountdownTimer.Delete();
+                    GetInstance().endCountdownTimer = null;
+                }
             }
         }
         wp = UI_WinPanel.Create();
         if (GetInstance().gameMode == GameMode.Competitive)
         {
+            isWin = true;
             Player[] pArray = PlayerManager.GetAllPlayer();
             //按得分排序
             for (int i = 0; i < pArray.Length; i++)
@@ -2302,7 +2308,7 @@ public class Game : MonoBehaviour
                 {
                     star++;
                 }//星星
-                if (saveGRD == null || (saveGRD != null && (saveGRD.value >= saveGRD.baseValue || saveGRD.baseValue < 0)))
+                if (saveGRD == null || (saveGRD != null && (saveGRD.value <= saveGRD.baseValue || saveGRD.baseValue < 0)))
                 {
                     star++;
                 }//存点

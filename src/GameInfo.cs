@@ -113,9 +113,13 @@ public class GameInfo
 
         ret.SetPathInfo(gamePath);
 
-        // The same folder is read three times, once per data type; if gid comes back null the next
-        // line throws.
+        // The same folder is read three times, once per data type; a folder without a readable
+        // GameInfoData is no game, so null is returned as the direct-data Create does.
         ret.gid = GameEditor.GameFileToData<GameInfoData>(gamePath, null);
+        if (ret.gid == null)
+        {
+            return null;
+        }
         ret.gid.SetFileFullPath_New(gamePath);
         ret.egid = GameEditor.GameFileToData<ExtendedGameInfoData>(gamePath, null);
         ret.gad = GameEditor.GameFileToData<GameAttributeData>(gamePath, null);

@@ -136,6 +136,7 @@ public class ItemData : ObjectData
         // Records the path of the assigned sprite so GetSprite can tell whether iconPath still
         // matches it.
         spritePath = SpriteManager.GetPath(sp);
+        iconPath = spritePath;
     }
 
     [FunctionInfo(Name = "图标", Text = "·的图标", Type = "R")]

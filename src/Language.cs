@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// 语言类(单例模式)
@@ -90,7 +91,7 @@ public class Language
         // The result is always lower case, including text that no key matched.
         str = str.ToLower();
 
-        foreach (string key in dic.Keys)
+        foreach (string key in dic.Keys.OrderByDescending(k => k.Length))
         {
             str = str.Replace(key, dic[key]);
         }

@@ -30,7 +30,7 @@ public class LoadAnimation : MonoBehaviour {
     private float createSpikeTime_Max = 2.0f;
 
     // 创建尖刺的等待时间记录
-    private float createSpikeTime_ = 100.0f;
+    private float createSpikeTime_ = 0.0f;
 
     // 加载信息
     public Text tipsText;

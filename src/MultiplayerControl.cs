@@ -135,8 +135,11 @@ public class MultiplayerControl : MonoBehaviour {
 			return;
 		}
 
-		// error is always null here, so this branch never runs.
+		// error is set while the chat send interval has not yet elapsed.
 		string error = null;
+		if (minSendInputInfoTime_ > 0) {
+			error = "<color=red>发送失败：</color>还需要等待<color=yellow> " + minSendInputInfoTime_.ToString("f1") + " </color>秒才能继续发送";
+		}
 		if (error != null) {
 			AddErrorInfo(error);
 			return;

@@ -247,10 +247,9 @@ public class PlayerInput
             KeystrokeDetection(handleK);
         }
         KeystrokeDetection(k);
-        // Both checks reset axis; axis_IC is never zeroed here, and it only comes back to zero
-        // through matching release steps.
+        // Each check resets its own axis when its stream saw no direction input this frame.
         if (!isAxisInput) axis = Vector2.zero;
-        if (!isAxisInput_IC) axis = Vector2.zero;
+        if (!isAxisInput_IC) axis_IC = Vector2.zero;
         for (int i = 0; i < keyListenersList.Count; i++)
         {
             keyListenersList[i].Check();

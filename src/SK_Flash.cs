@@ -133,7 +133,7 @@ public class SK_Flash : Skill
         {
             // While hidden it waits displayTime before showing, and while shown it waits hideTime
             // before hiding.
-            if (!useJumpInduction)
+            if (!useJumpInduction && delay <= 0)
             {
                 if (isHide)
                 {

@@ -154,6 +154,7 @@ public class SK_InductiveDrop : InductiveSkill
     protected override void OnInductive(InductiveInfo ii)
     {
         base.OnInductive(ii);
+        dropDis = 0;
         isDrop = true;
         if (fallAC_ != null)
         {

@@ -264,9 +264,9 @@ public class SK_ItemControl : Skill
     [FunctionInfo(Name = "添加物品", Text = "为·添加·")]
     public ItemData Add(ItemData id)
     {
-        // Returns null when the level forbids picking up items; AddAndUse then gets null and does
-        // nothing.
-        if (GameData.GetInstance().Gatd.unGetItem) return null;
+        // Returns null when the level forbids picking up items, except while the save is loading;
+        // AddAndUse then gets null and does nothing.
+        if (GameData.GetInstance().Gatd.unGetItem && !isLoadItemDataArchive) return null;
         if (id == null) return null;
 
         for (int i = 0; i < list.Count; i++)

@@ -440,13 +440,13 @@ public class SK_PlayerControl : BehaviorSkill
         {
             if (be)
             {
-                // Climbing turns gravity off. Leaving the climb sets gravity to 1, not to
-                // gravityScale, and the jump count is reset either way.
+                // Climbing turns gravity off. Leaving the climb restores gravityScale, and the
+                // jump count is reset either way.
                 r2d.gravityScale = 0f;
             }
             else
             {
-                r2d.gravityScale = 1;
+                SetGravityScale(gravityScale);
             }
         }
         this.SetCurrentJumpCount(0);

@@ -26,6 +26,7 @@ public class SK_ResetArea : Skill, IPointing
 
 
     bool isExit = false;
+    bool isReRunning = false;
     List<Unit> reList = new List<Unit>();
     bool reLoadGame = false;
 
@@ -73,6 +74,8 @@ public class SK_ResetArea : Skill, IPointing
     /// </summary>
     public void RunRe_IC()
     {
+        if (isReRunning) return;
+        isReRunning = true;
         if (reGame) Game.ReGame();
         else
         {
@@ -89,6 +92,7 @@ public class SK_ResetArea : Skill, IPointing
         }
 
         if (assRAS != null) assRAS.RunRe_IC();
+        isReRunning = false;
     }
 
     /// <summary>

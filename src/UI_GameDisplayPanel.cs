@@ -729,11 +729,7 @@ public class UI_GameDisplayPanel : MonoBehaviour
                 }
                 else
                 {
-                    if (label == null)
-                    {
-                        label = "ct";
-                    }
-                    SetGameFileLabel(label, gid, gfi, sgi);
+                    SetGameFileLabel(label == null ? "ct" : label, gid, gfi, sgi);
                     ugfsf.SetFileName(gid.GetLabel());
                 }
                 ugfsf.fileNameText .text= ugfsf.GetFileName();

@@ -39,6 +39,7 @@ public class UI_GameResourceFrame :MonoBehaviour
 		if(!grd.useAnimation || isInit)
 		{
 			SetText();
+			isInit = false;
 			return;
 		}
 		if(acTime_<1)

@@ -214,6 +214,8 @@ public class UI_Net : MonoBehaviour
     {
         // Hosts already listed get their 3 s lifetime renewed, new ones get a frame, and a frame
         // expires once its host stops announcing.
+        lock (ghiList)
+        {
         for (int i = 0; i < ghiList.Count; i++)
         {
             bool isSample = false;
@@ -235,6 +237,7 @@ public class UI_Net : MonoBehaviour
             }
         }
         ghiList.Clear();
+        }
         if (sp.List.Count <= 0)
         {
             infoText.gameObject.SetActive(true);
@@ -319,6 +322,7 @@ public class UI_Net : MonoBehaviour
                 {
                     Debug.Log("广播Json错误：" + exc);
                 }
+                lock (ghiList)
                 if (ghi != null)
                 {
                     bool isadd = true;

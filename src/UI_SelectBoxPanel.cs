@@ -120,18 +120,20 @@ public class UI_SelectBoxPanel : MonoBehaviour {
   }
 
   /// <summary>
-  /// Shows only boxes inside the current page window, e.g. with sbIndex 10 and sbLength 10, indices
-  /// 10 to 19. Cancel and confirm are always left visible.
+  /// Shows only options inside the current page window, e.g. with sbIndex 10 and sbLength 10, options
+  /// 11 to 20. Cancel, confirm and the page buttons are not counted and are left as they are.
   /// </summary>
   private void Update() {
     if (isUpdate) {
+      int pos = 0;
       for (int i = 0; i < list.Count; i++) {
-        if (list[i] == cancelButton || list[i] == confirmButton) { continue; }
-        if (i < sbIndex || i >= sbIndex + sbLength) {
+        if (list[i] == cancelButton || list[i] == confirmButton || list[i] == upButton || list[i] == downButton) { continue; }
+        if (pos < sbIndex || pos >= sbIndex + sbLength) {
           list[i].gameObject.SetActive(false);
         } else {
           list[i].gameObject.SetActive(true);
         }
+        pos++;
       }
       // Page buttons are created only once content exceeds one page; after that they show or hide
       // by position.

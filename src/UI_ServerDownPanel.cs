@@ -378,7 +378,7 @@ public class UI_ServerDownPanel : MonoBehaviour {
                 mpiIndex++;
                 Debug.Log(gid.id + "___" + mpi.ID + "____" + mpiIndex);
                 if (!mpi.IsExists && gid.id != mpi.ID) {
-                    UI_ServerDownPanel sdp = Create(mpi.ID, Data.MaterialPackagePath, OnDownMaterialPackageEnd);
+                    UI_ServerDownPanel sdp = Create(mpi.ID, Data.MaterialPackagePath + "/AG_" + mpi.ID, OnDownMaterialPackageEnd);
                     sdp.SetLabel("下载素材包：" + mpi.name);
                     sdp.autoClose = true;
                 }

@@ -113,6 +113,7 @@ public class UI_SkinPanel : MonoBehaviour {
                         sbList.Add(sbList_All[i]);
                     }
                 }
+                SetCN(cn);
             }
         }
     }

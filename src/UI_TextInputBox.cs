@@ -85,6 +85,8 @@ public class UI_TextInputBox : MonoBehaviour
     public void SetInputType(InputField.ContentType ct)
     {
         RectTransform rt = GetComponent<RectTransform>();
+        inputField.contentType = ct;
+        labelText.text = labelPrefix;
         if (ct == InputField.ContentType.Standard)
         {
             labelText.text = labelPrefix;
@@ -109,11 +111,11 @@ public class UI_TextInputBox : MonoBehaviour
     public void OnConfirm()
     {
         lastInputIsCancel = false;
-        lastInputText = inputField.text;
+        lastInputText = InputCheck(inputField.text);
 
         if (E_OnTextInputBoxInputSuccess != null) E_OnTextInputBoxInputSuccess();
 
-        if (Callback != null) Callback(inputField.text);
+        if (Callback != null) Callback(lastInputText);
 
         Close();
     }
@@ -177,7 +179,7 @@ public class UI_TextInputBox : MonoBehaviour
         {
             try
             {
-                text = float.Parse(str).ToString();
+                text = float.Parse(str, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             catch
             {

@@ -160,6 +160,7 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit = new SubmitEvent();
         public Graphic placeholder;
         public LineType lineType;
+        public ContentType contentType;
         string content = "";
         int caret;
         public string text

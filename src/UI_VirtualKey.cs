@@ -133,7 +133,7 @@ public class UI_VirtualKey : MonoBehaviour
         // position.
         if (vki == null) return;
         if (vki.pos != null) rt.position = vki.pos.ToVector3();
-        rt.localScale = defSize * vki.size;
+        rt.localScale = new Vector3(defSize.x * vki.size, defSize.y * vki.size, rt.localScale.z);
 
         UpdateAlpha();
     }
@@ -335,14 +335,17 @@ public class UI_VirtualKey : MonoBehaviour
         }
     }
 
-    void FixedUpdate()
+    void Update()
     {
         if (doubleClickTime_ > 0)
         {
             // Unscaled time keeps the double-click window running while the game is paused.
             doubleClickTime_ -= Time.unscaledDeltaTime;
         }
+    }
 
+    void FixedUpdate()
+    {
         if (med != null)
         {
             Vector2 pos;

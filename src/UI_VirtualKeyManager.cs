@@ -278,7 +278,7 @@ public class UI_VirtualKeyManager : MonoBehaviour {
 
     void OnDestroy()
     {
-        instance = null;
+        if (instance == this) instance = null;
         VirtualKeyInfo.E_OnSave -= SetVirtualKeyInfo;
     }
 

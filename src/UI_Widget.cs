@@ -57,7 +57,10 @@ public class UI_Widget : MonoBehaviour
                 img.enabled = false;
             }
             else
-            img.sprite = sp;
+            {
+                img.enabled = true;
+                img.sprite = sp;
+            }
         }
     }
 

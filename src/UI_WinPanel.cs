@@ -160,7 +160,7 @@ public class UI_WinPanel : MonoBehaviour {
         string id = ngi.gameID;
         ngi.gameID = null;
         sdp = UI_ServerDownPanel.Create(id, ngi.gamePath, OnDownEnd);
-      } else {
+      } else if (gd != null) {
         isNextLevelStart = true;
         GameArchiveArrayData gaa = GameArchiveArray.Load(gd);
         if (gaa == null) {

@@ -705,6 +705,10 @@ public class UnitCollider : MonoBehaviour {
         if (E_OnExit_Trigger != null) {
             E_OnExit_Trigger.Invoke( c2d );
         }
+        Unit exitUnit = Unit.Get( c2d.gameObject );
+        if (exitUnit != null && exitUnit.uc != null && exitUnit.uc.c2d != c2d) {
+            return;
+        }
         if (unitDic.ContainsKey( c2d.gameObject )) {
             Unit unit = unitDic[c2d.gameObject];
             unitDic.Remove( c2d.gameObject );

@@ -176,12 +176,12 @@ public class UnitControl : MonoBehaviour
 
     public void SetInitVec(Vector2 vec)
     {
-        this.vec = vec;
+        this.initVec = vec;
     }
 
     public Vector2 GetInitVec()
     {
-        return vec;
+        return initVec;
     }
 
     public void SetSpeed(float speed)
@@ -253,6 +253,7 @@ public class UnitControl : MonoBehaviour
             Set(ucd.cm, ucd.time, ucd.value);
         }else if(ucd.cmv != ControlMode_Vec.None)
         {
+            this.cm = ControlMode.None;
             SetTargetMode(ucd.tm);
             Set(ucd.cmv, ucd.time, ucd.vec);
         }
@@ -265,7 +266,7 @@ public class UnitControl : MonoBehaviour
         SetValue(value);
         // Sign is dropped later by MoveTo; e.g. init 0, target 4, time 2 gives speed -2, used as 2
         // units per second.
-        SetSpeed((initValue-this.value) / time);
+        SetSpeed((cm == ControlMode.Rotate ? Mathf.DeltaAngle(this.value, initValue) : initValue-this.value) / this.time);
     }
 
     public void Set(ControlMode_Vec cm, float time, Vector2 value)
@@ -273,11 +274,12 @@ public class UnitControl : MonoBehaviour
         SetControlMode(cm);
         SetTime(time);
         SetValue(value);
-        SetSpeed(Vector2.Distance(initVec, vec) / time);
+        SetSpeed(Vector2.Distance(initVec, vec) / this.time);
     }
 
     private void OnUnitUpdate()
     {
+        if (!enabled) return;
         // Delay counts down in fixed steps, so at 0.02 s per step a 0.1 s delay takes five steps.
         if (delay > 0f) {
             delay -= Time.fixedDeltaTime;
@@ -352,6 +354,8 @@ public class UnitControl : MonoBehaviour
     {
         if (speed < 0f)
             speed *= -1f;
+        // A target a whole turn away (0 and 360) gives speed 0; it counts as reached.
+        if (Mathf.DeltaAngle(value, target) == 0f) return target;
         return Mathf.MoveTowardsAngle(value, target, speed );
     }
 

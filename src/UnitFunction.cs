@@ -72,7 +72,7 @@ public class UnitFunction : FunctionRoot_Action
     [FunctionInfoAttribute(Name = "设置单位旋转_固定值", Text = "设置·的旋转角度为·")]
     static public void SetRotate_Z(Unit unit, float angle)
     {
-        // No null check: a null or destroyed unit throws.
+        if (!unit) { return; }
         Vector3 v3 = unit.transform.eulerAngles;
         v3.z = angle;
         unit.transform.eulerAngles = v3;
@@ -82,6 +82,7 @@ public class UnitFunction : FunctionRoot_Action
     {
         // Euler z reads back in 0 to 360, so -30 plus 40 becomes 330 + 40 = 370, which Unity
         // normalises to 10.
+        if (!unit) { return; }
         SetRotate_Z(unit, unit.transform.eulerAngles.z + angle);
     }
     #endregion

@@ -170,6 +170,7 @@ public class UnitGroup
     [FunctionInfo(Name = "选取单位组内所有单位做动作", Text = "选取·内所有单位做动作")]
     public void RunGroupAction(ActionDataArray ada)
     {
+        stopGroupAction = false;
         for (int i = 0; i < list.Count; i++)
         {
             // The flag is checked before each unit and cleared when it fires, so a stop request
@@ -194,6 +195,7 @@ public class UnitGroup
     public void RunGroupAction_R(ActionDataArray ada)
     {
         // Walking backwards lets RemoveAt run without adjusting i.
+        stopGroupAction = false;
         for (int i = list.Count - 1; i >= 0; i--)
         {
             if (stopGroupAction)

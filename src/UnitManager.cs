@@ -74,9 +74,9 @@ public class UnitManager : MonoBehaviour {
     }
     public void AddRegisteredPlayerUnitEventInfo(Unit.RegisteredUnitEventInfo ruei)
     {
-        // The duplicate check reads registeredUnitEventInfoList, not the player list, so a repeat
-        // player hook is not caught here.
-        if (!registeredUnitEventInfoList.Contains(ruei))
+        // The duplicate check reads the player list; each E_PlayerUnit call brings a new info, and
+        // Unit.RegisteredUnitEvent drops a repeated trigger on the unit.
+        if (!registeredPlayerUnitEventInfoList.Contains(ruei))
         {
             for (int i = 0; i < unitList.Count; i++)
             {

@@ -52,7 +52,10 @@ public class UnitPlayback : MonoBehaviour
         
         transform.SetParent(level.transform);
 
-        ft.SetLevel(level);
+        if (ft != null)
+        {
+            ft.SetLevel(level);
+        }
         UpdateAssUnitLevel();
     }
     public void UpdateAssUnitLevel()
@@ -80,6 +83,10 @@ public class UnitPlayback : MonoBehaviour
         if (uraArray == null) uraArray = new UnitRECAction[0];
 
         int f = uraArray.Length - playbackIndex;
+        for (int i = 0; i < uras.Length; i++)
+        {
+            uras[i].waitTime_ = uras[i].waitTime;
+        }
 
         UnitRECAction[] uras_ = new UnitRECAction[f + uras.Length];
         if (f > 0)
@@ -203,7 +210,7 @@ public class UnitPlayback : MonoBehaviour
         assUnit = unit;
         if (unit == null)
         {
-            ft.SetColor(new Color(1, 1, 1, defColor.a));
+            SetFTColor(new Color(1, 1, 1, defColor.a));
             return;
         }
 
@@ -214,7 +221,7 @@ public class UnitPlayback : MonoBehaviour
         unit.transform.localPosition = Vector2.zero;
         UpdateAssUnitLevel();
 
-        ft.SetColor(new Color(1,1, 0, defColor.a));
+        SetFTColor(new Color(1,1, 0, defColor.a));
         
     }
 
@@ -341,9 +348,12 @@ public class UnitPlayback : MonoBehaviour
             // Fades with distance to the player: full alpha at 5 units or more, 20% when on top of
             // it, for example 2.5 units gives 60%.
             c.a = Mathf.Lerp(c.a*0.2f, c.a, d / 5f);
-            Color c2 = ft.GetColor();
-            c2.a = c.a;
-            ft.SetColor(c2);
+            if (ft != null)
+            {
+                Color c2 = ft.GetColor();
+                c2.a = c.a;
+                ft.SetColor(c2);
+            }
         }
         sr.color = c;
     }

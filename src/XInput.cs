@@ -586,7 +586,7 @@ public class XInput : MonoBehaviour
     /// <param name="state">状态0为按下开始，1为按下中，2为按下结束</param>
     public static bool IsPressInteractiveKey(int state = 0)
     {
-        return IsPressKey(KeyCode.Space, 0);
+        return IsPressKey(KeyCode.Space, state);
     }
     /// <summary>
     /// 是否按下确认键

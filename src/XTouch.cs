@@ -415,7 +415,7 @@ public class XTouch : MonoBehaviour
                         E_TouchStart(ti);
                     }
                 }
-                else if (touch.phase == TouchPhase.Ended)
+                else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
                 {
                     if (E_TouchEnd_All != null)
                     {
@@ -428,8 +428,7 @@ public class XTouch : MonoBehaviour
                             E_TouchEnd(ti);
                         }
                     }
-                    // The record is removed on Ended only. A Canceled touch goes through the move
-                    // branch and keeps its record.
+                    // The record is removed on Ended or Canceled.
                     DeleteTouchInfo(touch.fingerId);
                 }
                 else

@@ -167,6 +167,14 @@ public class MechanicsTests
         player.Kill();
         Press(KeyCode.R, 1);
         Assert.NotNull(U("coin3"));
+
+        // An area linked to itself resets once on the revive and returns.
+        player.SetPosAndClearForce(new Vector2(36.48f, 0.79f));
+        Engine.Run(5);
+        Assert.Null(U("coin4"));
+        player.Kill();
+        Press(KeyCode.R, 1);
+        Assert.NotNull(U("coin4"));
     }
 
     [Fact]

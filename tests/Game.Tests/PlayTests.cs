@@ -305,6 +305,20 @@ public class PlayTests
     }
 
     [Fact]
+    public void AWinWithinTheLevelsSaveAllowanceEarnsItsStar()
+    {
+        Setup("我的游戏", "AG_PlaySave");
+        File.WriteAllText(Path.Combine(files, "我的游戏", "AG_PlaySave", "GameAttributeData.json"), "{\"noEncryption\":true,\"sad\":{\"baseSave\":1}}");
+        Start("AG_PlaySave");
+        Game.Win();
+        Engine.Step();
+        string[] lines = Object.FindObjectsOfType<UI_WinInfoFrame>().Select(f => f.GetComponent<Text>().text).ToArray();
+        Assert.Equal(new[] { "一命通关", "最终评分：S" }, lines);
+        Click("ReturnButton"); // no win panel left to pause the tests after
+        Engine.Run(10);
+    }
+
+    [Fact]
     public void ALevelReachedByNextKeepsItsArchiveAndItsGateResumesAtTheSavePoint()
     {
         Setup("官方", "AG_NextWorld", "AG_PlayWinA", "AG_PlaySave");

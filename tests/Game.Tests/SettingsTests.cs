@@ -180,6 +180,8 @@ public class SettingsTests
             Object.Destroy(UI_VirtualKeyManager.Instance.gameObject); // as in a scene without on-screen keys
             Run(1);
             UI_Menu.Instance.Close();
+            Press(KeyCode.Escape);                  // opened and closed again within the half second: two sets of keys come
+            UI_Menu.Instance.Close();
             Run(40);
             Assert.False(UI_VirtualKeyManager.Instance.setPanel.activeSelf);
         }

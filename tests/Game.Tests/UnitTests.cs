@@ -36,6 +36,34 @@ public class UnitTests
     }
 
     [Fact]
+    public void ATimerWhoseFirstWaitIsLongerThanItsIntervalRunsAfterIt()
+    {
+        Unit player = StartGame();
+        var timer = player.gameObject.AddComponent<CustomSkill_Timer>();
+        timer.initRunCD = 1.5f;
+        timer.runCD = 1f;
+        timer.runMaxCount = 1;
+        timer.ada = GameEditor.JsonToData<ActionDataArray>("{\"fd\":[{\"f\":\"VarManager.SetVariable\",\"p\":[null,\"ticks\",1]}]}");
+        player.AddSkill(timer);
+        Engine.Run(60);
+        Assert.Null(VarManager.GetVariableValue("ticks"));
+        Engine.Run(60);
+        Assert.NotNull(VarManager.GetVariableValue("ticks"));
+    }
+
+    [Fact]
+    public void AUnitControlRunsItsQueuedStagesInTurn()
+    {
+        StartGame();
+        Unit b = UnitManager.GetInstance().GetUnit("PortalB");
+        UnitControl uc = UnitControl.Create_Value(b, UnitControl.ControlMode.Rotate, 0.2f, 360f); // a whole turn
+        uc.Add_Value(UnitControl.ControlMode.ScaleX, 0.2f, 2f);
+        uc.Add_Vec(UnitControl.ControlMode_Vec.Scale, 0.2f, new Vector2(3, 3));
+        Engine.Run(60);
+        Assert.Equal(new Vector2(3, 3), b.GetScale());
+    }
+
+    [Fact]
     public void SkillOnStartRunsAfterEveryUnitOfTheLevelExists()
     {
         StartGame();

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The level editor (issue 15) on the levels of Data/AG_Edit*, opened after the main menu as the game hall's
+/// The level editor on the levels of Data/AG_Edit*, opened after the main menu as the game hall's
 /// 编辑关卡 opens it (GameEditor.loadFilePath, Scene.ToEditorScene).
 /// </summary>
 public class EditorTests

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Skills of items, trade, dialogs, running things and level travel (issue 8, groups 5-8), in the levels
+/// Skills of items, trade, dialogs, running things and level travel, in the levels
 /// AG_Item* started as the official list (官方关卡) starts a level, driven by the player's keys.
 /// </summary>
 public class ItemTests

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Level mechanics (issue 8, groups 1-4): the games of Data/AG_Mech*, started as Game.LoadGame starts a custom
+/// Level mechanics: the games of Data/AG_Mech*, started as Game.LoadGame starts a custom
 /// game. Each unit is found by its placed ID (the level files list them).
 /// </summary>
 public class MechanicsTests

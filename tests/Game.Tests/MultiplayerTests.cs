@@ -10,7 +10,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Multiplayer rooms and online ghosts (issue 13) against the stand-in (stubs/GameServer: Server, RoomServer) on free
+/// Multiplayer rooms and online ghosts against the stand-in (stubs/GameServer: Server, RoomServer) on free
 /// ports. 甲 plays through the game; the other player, 乙, is a second connection through the game's NetManager.
 /// </summary>
 public class MultiplayerTests

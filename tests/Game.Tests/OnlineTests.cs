@@ -8,7 +8,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The online service (issue 12) against the plain stand-in for the game's server (stubs/GameServer), started here on
+/// The online service against the plain stand-in for the game's server (stubs/GameServer), started here on
 /// a new folder that holds the level AG_OnlineA (of user U1, in the category 玩家创作) and its material pack AG_OnlineP.
 /// </summary>
 public class OnlineTests

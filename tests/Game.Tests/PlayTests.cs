@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Playing a level (issue 7): the levels of Data/AG_Play*, started after the main menu as the game hall
+/// Playing a level: the levels of Data/AG_Play*, started after the main menu as the game hall
 /// starts a chosen game (Game.LoadGameCallback), or as the official list starts a world (GameWorld).
 /// </summary>
 public class PlayTests

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Units, skills and levels (issue 4), in the game of Data/AG_UnitTest started as Game.LoadGame starts one: a floor of
+/// Units, skills and levels, in the game of Data/AG_UnitTest started as Game.LoadGame starts one: a floor of
 /// Wall1 (top at y 1.32) under the origin (1.6, 3), a physics unit with SK_CollisionDeath (target "Player") resting
 /// on its right end, and two level portals, PortalA placed first and pointing at PortalB.
 /// </summary>

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Text;
+using System.Globalization;
 
 /// <summary>
 /// Modal text prompt; its static events and last-input fields let script callers read the result
@@ -179,7 +180,7 @@ public class UI_TextInputBox : MonoBehaviour
         {
             try
             {
-                text = float.Parse(str, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture);
+                text = float.Parse(str, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
             }
             catch
             {

@@ -161,8 +161,7 @@ public class Game_Online : MonoBehaviour
         netManager.De_Read = OnRead;
         netManager.ConnectServer(si.ip, si.port);
 
-        // A connect attempt ends any pending reconnect and starts the retry count again at 0.
-        disconnectCount = 0;
+        // A connect attempt ends any pending reconnect.
         reOpenOLTime = 0;
     }
 
@@ -190,6 +189,8 @@ public class Game_Online : MonoBehaviour
 
     void ReOpenOL(UI_InfoPanel.UI_TextInfo ti)
     {
+        // A retry the player clicks starts the count of automatic reconnects again at 0.
+        disconnectCount = 0;
         ReOpenOL_();
     }
 

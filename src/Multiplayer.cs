@@ -62,6 +62,7 @@ public class Multiplayer : MonoBehaviour
 	private UI_SelectBoxPanel roomListSBP;
 	private Multiplayer.GameRoomInfo lastSelectRoomInfo;
 	private Data.D_Void passwordDetectionCallback;
+	private string joinRoomCode;
 	private GameInfo lastSelectLevel;
 	private GameInfoData gid { get { if (GameData.GetInstance() != null) { return GameData.GetInstance().gid; } return null; } }
 	private GameInfoData gotoLevelGID;
@@ -213,7 +214,7 @@ public class Multiplayer : MonoBehaviour
 
 	private void ReConnectServer()
 	{
-		if (si != null && gri != null && !IsConnecting)
+		if (si != null && lastGameRoomID != null && !IsConnecting)
 		{
 			reJoinRoom = true;
 			ConnectionServer(si);
@@ -482,8 +483,9 @@ public class Multiplayer : MonoBehaviour
 
 	private void OnInputRoomCodeEnd(string code)
 	{
-		if (lastSelectRoomInfo != null && lastSelectRoomInfo.roomCode == code)
+		if (lastSelectRoomInfo != null)
 		{
+			joinRoomCode = code;
 			if (passwordDetectionCallback != null)
 				passwordDetectionCallback();
 		}
@@ -505,6 +507,7 @@ public class Multiplayer : MonoBehaviour
 		{
 			Multiplayer.GameRoomInfo gri = new GameRoomInfo();
 			gri.roomID = name;
+			gri.roomCode = joinRoomCode;
 			gri.gid = gid;
 			NetMessage nm = NetMessage.Create(TYPE_JOIN_ROOM, gri);
 			this.nm.SendToServer(nm);
@@ -1284,6 +1287,7 @@ public class Multiplayer : MonoBehaviour
 		this.gri = gri;
 		if (gri != null)
 		{
+			joinRoomCode = gri.roomCode;
 			UI_InfoPanel.ClearInfo();
 			CreateGameRoomInfoLog(gri);
 			if (mc == null)

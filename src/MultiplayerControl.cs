@@ -619,7 +619,7 @@ public class MultiplayerControl : MonoBehaviour {
 				_ti.Set(_oi.content + " - (<color=red>点击加入游戏</color>)", -1f);
 				_ti.SetCallback(JoinGame);
 			} else {
-				if (isAdministrator && _oi.playerID != "System") {
+				if (_oi.playerID != "System") {
 					_ti.SetCallback(OnClickInputInfo);
 				}
 			}

@@ -17,10 +17,11 @@ namespace GameServer
     /// Listens on 127.0.0.1 at one port (the "RoomServer" or "OLServer" setting); one JSON line per message
     /// {type, data, userInfo, error}, as the game's NetManager writes them. Rooms ("[MP_*]"): a request is answered
     /// with its own type; "[MP_FI]" goes to the room (to every member, the sender too, or to its target) with the
-    /// sender as userInfo; enters, exits and room changes are pushed. Ghosts and chat: "[CI]" gets the sync settings
-    /// ("[SI]") and the others' last places, "[OL_U]" goes to the others of the room (without a room: of the same level)
-    /// as "[S]", "[OI]" to them as "[I]" (in a room to its sender too); "[AOC]" of a user with the right "OLAdm" gives
-    /// its target "[I]" (a notice or warning) or "[B]" (a ban). Nothing is kept once the server stops.
+    /// sender as userInfo; enters, exits and room changes are pushed; a room's password is listed as "*" and checked on
+    /// join. Ghosts and chat: "[CI]" gets the sync settings ("[SI]") and the others' last places, "[OL_U]" goes to the
+    /// others of the room (without a room: of the same level) as "[S]", "[OI]" to them as "[I]" (in a room to its sender
+    /// too); "[AOC]" of a user with the right "OLAdm" gives its target "[I]" (a notice or warning) or "[B]" (a ban).
+    /// Nothing is kept once the server stops.
     /// </summary>
     public class RoomServer
     {
@@ -122,7 +123,7 @@ namespace GameServer
                 case "[MP_ARL]":
                 case "[MP_RL]":
                     string gid = (string)data?["gid"]?["id"];
-                    Send(c, type, new JArray(rooms.Values.Where(r => gid == null || (string)r["gid"]?["id"] == gid).Select(Info)));
+                    Send(c, type, new JArray(rooms.Values.Where(r => gid == null || (string)r["gid"]?["id"] == gid).Select(Listed)));
                     return;
                 case "[MP_CR]": // create a room, or change one's settings (its host only)
                     {
@@ -151,6 +152,7 @@ namespace GameServer
                         if ((string)room["gid"]?["id"] != (string)data["gid"]?["id"]) { Send(c, type, null, "不在房间的关卡中"); return; }
                         if (c.room != room)
                         {
+                            if (!string.IsNullOrEmpty((string)room["roomCode"]) && (string)room["roomCode"] != (string)data["roomCode"]) { Send(c, type, null, "密码输入错误"); return; }
                             if (members[room].Count >= (int)room["maxPlayerCount"]) { Send(c, type, null, "房间已满"); return; }
                             if ((bool?)room["isLock"] == true && (bool?)room["canHalfwayJoin"] != true) { Send(c, type, null, "房间已经开始游戏"); return; }
                             Leave(c);
@@ -248,6 +250,14 @@ namespace GameServer
             var r = (JObject)room.DeepClone();
             r["playerCount"] = members[room].Count;
             r["players"] = new JArray(members[room].Select(o => o.user));
+            return r;
+        }
+
+        /// <summary>The room as a list shows it: a password only as "*", so that it is asked for and checked here on join.</summary>
+        JObject Listed(JObject room)
+        {
+            JObject r = Info(room);
+            if (!string.IsNullOrEmpty((string)r["roomCode"])) r["roomCode"] = "*";
             return r;
         }
 

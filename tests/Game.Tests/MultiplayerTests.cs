@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -132,6 +133,14 @@ public class MultiplayerTests
         Until(() => Got("[MP_JR]") != null && Shown("[0] - 乙"));
     }
 
+    /// <summary>The connection of that NetManager drops, as when the network goes.</summary>
+    static void Drop(object owner, string field)
+    {
+        object nm = owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        object peer = typeof(NetManager).GetField("server", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(nm);
+        ((Socket)peer.GetType().GetField("socket").GetValue(peer)).Shutdown(SocketShutdown.Both);
+    }
+
     static void StartTheGame()
     {
         Press(KeyCode.Tab);
@@ -158,6 +167,13 @@ public class MultiplayerTests
             Until(() => mp.buttonSP.List.First(f => f.GetText() == "加入房间").GetInteractable());
             mp.buttonSP.List.First(f => f.GetText() == "加入房间").OnClick();
             UI_TextInputBox box = Object.FindObjectOfType<UI_TextInputBox>();
+            box.inputField.text = "2";                                      // a wrong password: the room server refuses it
+            box.OnConfirm();
+            Until(() => Shown("加入房间失败！- 密码输入错误"));
+            Assert.Null(Multiplayer.GetInstance().gri);
+            Press(KeyCode.Tab);                                             // the room list of the level
+            Choose("<color=red>*</color>MPRace(竞速) - 乙(1/8)");
+            box = Object.FindObjectOfType<UI_TextInputBox>();
             box.inputField.text = "1";
             box.OnConfirm();
             Until(() => Multiplayer.GetInstance().gri != null);
@@ -230,6 +246,26 @@ public class MultiplayerTests
     }
 
     [Fact]
+    public void ADroppedConnectionReconnectsAndRejoinsTheRoomWithItsPassword()
+    {
+        Start();
+        try
+        {
+            HostAndJoin("创建OL房间");
+            Press(KeyCode.Tab);
+            Choose("设置房间");
+            ((Multiplayer.GameRoomInfo)typeof(Multiplayer).GetField("createGameRoomInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Multiplayer.GetInstance())).roomCode = "1";
+            Object.FindObjectOfType<UI_ObjectAttributesEditor>().Save();
+            Until(() => Got("[MP_SR]")?.GetData<Multiplayer.GameRoomInfo>().roomCode == "1");
+            Drop(Multiplayer.GetInstance(), "nm");
+            Until(() => Multiplayer.GetInstance().gri == null);
+            Until(() => Multiplayer.GetInstance().gri != null);            // after the reconnect wait
+            Assert.Equal(2, Multiplayer.GetInstance().gri.playerCount);
+        }
+        finally { Stop(); }
+    }
+
+    [Fact]
     public void ARaceCountsDownAndRanksBothFinishersWhenTheHostEndsIt()
     {
         Start();
@@ -280,6 +316,9 @@ public class MultiplayerTests
             Until(() => Object.FindObjectOfType<UnitPlayback>() != null);
             Send("[OI]", new { roomID = "甲", playerID = "U9", playerName = "乙", content = "[乙]: 你好" });
             Until(() => Shown("[乙]: 你好"));
+            Object.FindObjectsOfType<UI_InfoPanel.UI_TextInfo>().First(t => t.text == "[乙]: 你好").OnClick();
+            Choose("举报");                                                 // 甲 is no admin: the report is all it offers
+            Assert.DoesNotContain(Object.FindObjectsOfType<UI_SelectBox>(), b => b.GetText() == "账号封禁");
 
             Press(KeyCode.Tab);
             Choose("进入观看模式");
@@ -308,6 +347,14 @@ public class MultiplayerTests
             Until(() => Got("[S]") != null);
             Send("[OI]", new { playerID = "U9", playerName = "乙", content = "[乙]: 大家好" });
             Until(() => Shown("[乙]: 大家好"));
+            for (int i = 1; i <= 3; i++)
+            {
+                Drop(Game_Online.gol, "netManager");
+                Until(() => Shown("正在尝试重新连接(" + i + ")"));
+                Until(() => !Shown("正在尝试重新连接") && Shown("已<color=yellow>开启</color>多人游戏模式"));
+            }
+            Drop(Game_Online.gol, "netManager");
+            Until(() => Shown("点击重试"));
         }
         finally { Stop(); }
     }

@@ -76,12 +76,15 @@ public class ExpressGratitude : MonoBehaviour
         {
             h = GetInstance().segi;
             // The final entry is never printed; hitting it shows the closing message and advances
-            // the index past the end, so later calls return early.
+            // the index past the end, so later calls return early. Entries already gathered still
+            // make their page.
             if (h >= segList.Length - 1)
             {
                 UI_FloatingTextManager.CreateFloatingText("谢谢观看\n鸣谢列表大概每月更新一次", Unit.GetPlayerUnit());
                 GetInstance().segi++;
-                return;
+                if (s.Length == 0)
+                    return;
+                break;
             }
             s += "\n\n" + segList[h];
             GetInstance().segi++;

@@ -50,5 +50,14 @@ public class RemainingTests
         var shown = Object.FindObjectsOfType<UI_FloatingText>().Select(t => t.uiText.text).ToList();
         Assert.Contains("\n\n（鸣谢名单）", shown);
         Assert.Contains("谢谢观看\n鸣谢列表大概每月更新一次", shown);
+
+        // With two units a page takes two entries: the page that meets the list's end still shows the one it took.
+        UnitGroup.lastCreatedUnitGroup.Add(Object.FindObjectsOfType<Unit>().First(u => u != board));
+        ExpressGratitude.LoadEG(UnitGroup.lastCreatedUnitGroup);
+        Input.SetKey(KeyCode.E, true);
+        Engine.Step();
+        Input.SetKey(KeyCode.E, false);
+        Engine.Step();
+        Assert.Equal(2, Object.FindObjectsOfType<UI_FloatingText>().Count(t => t.uiText.text == "\n\n（鸣谢名单）"));
     }
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using Newtonsoft.Json;
 
 /// <summary>
-/// A key combination; its string form joins key names with '&amp;'.
+/// A key combination; its string form joins key names with '+', as a layout's slots are joined with '&amp;'.
 /// </summary>
 public class KeyCodeArray {
     public KeyCode[] keyCode;
@@ -13,7 +13,7 @@ public class KeyCodeArray {
 
     public static KeyCodeArray StringToKeyCodeArray(string keyCodeString) {
 
-        string[] strArray = keyCodeString.Split('&');
+        string[] strArray = keyCodeString.Split('+');
 
         KeyCode[] kcArray = new KeyCode[strArray.Length];
 
@@ -34,14 +34,14 @@ public class KeyCodeArray {
     }
     public static string KeyCodeArrayToString(KeyCodeArray keyCodeArray) {
         string str = string.Empty;
-        // Single-key example: [W] becomes "W"; [W,A] becomes "W&A".
+        // Single-key example: [W] becomes "W"; [W,A] becomes "W+A".
         for (int i = 0; i < keyCodeArray.keyCode.Length; i++) {
-            //只有一个按键时不使用&
+            //只有一个按键时不使用+
             if (i == keyCodeArray.keyCode.Length - 1) {
                 str += keyCodeArray.keyCode[i].ToString();
             }
             else {
-                str += keyCodeArray.keyCode[i].ToString() + "&";
+                str += keyCodeArray.keyCode[i].ToString() + "+";
             }
 
         }
@@ -185,9 +185,6 @@ public class Key {
                 str += kcaArray[i].KeyCodeArrayToString();
             }
             else {
-                // Combinations and slots use the same '&' separator. A layout holding a multi-key
-                // combination cannot be read back into the same slots; each key becomes its own
-                // slot.
                 str += kcaArray[i].KeyCodeArrayToString() + "&";
             }
         }

@@ -170,10 +170,12 @@ public class XInput : MonoBehaviour
     public static void OpenControlInput_()
     {
         // controlInputIndex counts nested closes. Input stays blocked until every close has a
-        // matching open, and the value can go below zero.
+        // matching open; an open left over from before a scene load's reset does not take it
+        // below zero.
         controlInputIndex--;
         if (controlInputIndex <= 0)
         {
+            controlInputIndex = 0;
             // On release, ReControlKey flags the next frame so a key still held since the block is
             // not read as a fresh press.
             ReControlKey();

@@ -112,6 +112,30 @@ public class SettingsTests
     }
 
     [Fact]
+    public void ALayoutWithAKeyCombinationLoadsBackIntoTheSameSlots()
+    {
+        Harness.Fresh();
+        Key key = KeyManager.CreateKey("组合", new[] { new KeyCodeArray(KeyCode.LeftControl, KeyCode.W), new KeyCodeArray(KeyCode.S) }, false);
+        key.Save();
+        Key back = Key.Load(key.Name);
+        Assert.Equal(new[] { KeyCode.LeftControl, KeyCode.W }, back.kcaArray[0].keyCode);
+        Assert.Equal(new[] { KeyCode.S }, back.kcaArray[1].keyCode);
+    }
+
+    [Fact]
+    public void AnOpenOfInputLeftOverFromBeforeASceneLoadDoesNotUndoTheNextClose()
+    {
+        Harness.Fresh();
+        StartLevel(Harness.Data("AG_SetKeys"));
+        XInput.CloseControlInput_();
+        StartLevel(Harness.Data("AG_SetKeys"));                            // the load reopens input
+        XInput.OpenControlInput_();                                         // the open that matched the close before it
+        Run(1);
+        XInput.CloseControlInput_();
+        Assert.Equal(0, HoldAndMove(KeyCode.D, Unit.GetPlayerUnit()));
+    }
+
+    [Fact]
     public void AKeySavedFromThePauseMenuIsInForceInTheRunningLevel()
     {
         Harness.Fresh();

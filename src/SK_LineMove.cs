@@ -17,9 +17,9 @@ public class SK_LineMove : Skill
     {
         if(r2d)
         {
-            // Only the vertical velocity is replaced, so horizontal motion from other sources is
-            // kept.
-            r2d.velocity = new Vector2(r2d.velocity.x, speed);
+            // Only the velocity along the rotated Y axis is replaced, so motion across it from other
+            // sources is kept.
+            r2d.velocity += (Vector2)unit.transform.up * (speed - Vector2.Dot(r2d.velocity, unit.transform.up));
         }
         else
         {

@@ -36,9 +36,12 @@ public class MechanicsTests
     {
         Unit player = Start("AG_MechMove");
         float line = U("line").GetXPos(), ride = U("rider").GetXPos() - U("cyc").GetXPos();
+        Vector2 body = U("line2").GetPos();
         Engine.Run(60);
 
         Assert.Equal(line + 1, U("line").GetXPos(), 1);
+        Assert.Equal(body.x + 1, U("line2").GetXPos(), 1);               // with a rigidbody too, along its angle
+        Assert.Equal(body.y, U("line2").GetYPos(), 2);
         // The path mover was given a wall as its first node: it follows the path from the node it stands on.
         Assert.True(U("gear").GetXPos() > 13);
         Assert.Equal(ride, U("rider").GetXPos() - U("cyc").GetXPos(), 0.15);

@@ -231,8 +231,9 @@ public class MultiplayerTests
             Until(() => Shown("房间玩家数 - 2"));
             Press(KeyCode.Tab);
             Choose("设置房间");
+            Multiplayer.GameRoomInfo set = Multiplayer.GetInstance().gri;
             Object.FindObjectOfType<UI_ObjectAttributesEditor>().Save();
-            Until(() => Got("[MP_SR]") != null);
+            Until(() => Got("[MP_SR]") != null && Multiplayer.GetInstance().gri != set);   // 甲 has the server's answer too
             Press(KeyCode.Tab);
             Choose("请出玩家");
             Choose("乙");
@@ -256,7 +257,7 @@ public class MultiplayerTests
             Choose("设置房间");
             ((Multiplayer.GameRoomInfo)typeof(Multiplayer).GetField("createGameRoomInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Multiplayer.GetInstance())).roomCode = "1";
             Object.FindObjectOfType<UI_ObjectAttributesEditor>().Save();
-            Until(() => Got("[MP_SR]")?.GetData<Multiplayer.GameRoomInfo>().roomCode == "1");
+            Until(() => Multiplayer.GetInstance().gri.roomCode == "1");
             Drop(Multiplayer.GetInstance(), "nm");
             Until(() => Multiplayer.GetInstance().gri == null);
             Until(() => Multiplayer.GetInstance().gri != null);            // after the reconnect wait
